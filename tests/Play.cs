@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the example does, on a fresh save folder and a fresh server, and types the player's lines.
+static class Play
+{
+    public static string Save;
+
+    public static void Start(params string[] lines)
+    {
+        Save = Path.Combine(Path.GetTempPath(), "zombietown-" + Guid.NewGuid().ToString("N"));
+        Begin(lines);
+    }
+
+    // Starts again on the same save folder, as a second run of the example would.
+    public static void Begin(params string[] lines)
+    {
+        PhotonServer.Reset();
+        EngineHost.SetTouches();
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Program.Start(Save);
+        Do(lines);
+    }
+
+    public static string Do(params string[] lines)
+    {
+        string answer = null;
+        foreach (string line in lines)
+            answer = Commands.Run(line) ?? answer;
+        return answer;
+    }
+
+    public static string Get(string path)
+    {
+        return Commands.Run("? " + path);
+    }
+}
