@@ -73,7 +73,7 @@ public static class Scene
         FindObject<UserSingleton>().UI_HUDCombat = hud;
 
         Room_Property room = Script<Room_Property>();
-        room.gameObject.AddComponent<PhotonView>();
+        room.gameObject.AddComponent<PhotonView>().synchronization = ViewSynchronization.UnreliableOnChange;
         room.MaxPlayer_Defence = 4;
         room.MaxPlayer_TeamBattle = 8;
         room.MaxPlayer_Zombie = 8;
@@ -95,7 +95,7 @@ public static class Scene
         stage.ResponLeaveTime_Set_Value = 10;
 
         DefenceMode defence = Script<DefenceMode>();
-        defence.gameObject.AddComponent<PhotonView>();
+        defence.gameObject.AddComponent<PhotonView>().synchronization = ViewSynchronization.UnreliableOnChange;
         defence.gameObject.SetActive(false);
         defence.Destination = new GameObject("Tent").transform;
         defence.dist_des = 3;
@@ -213,11 +213,11 @@ public static class Scene
         player.Animator = Attack_Animator(player.Model);
         player.MainCamera = Child("MainCamera", root.transform, true);
         player.MainCamera.AddComponent<Camera>();
-        player.MainCamera.transform.localPosition = new Vector3(0, 1.6f, 0);
+        player.MainCamera.transform.localPosition = new Vector3(0, 0.5f, 0);
         player.WeaponCamera = Child("WeaponCamera", player.MainCamera.transform, true);
         player.WeaponCamera.AddComponent<Camera>();
-        player.HeadCollider = Box("HeadCollider", root.transform, new Vector3(0, 1.85f, 0), new Vector3(0.5f, 0.5f, 0.5f));
-        player.BodyCollider = Box("BodyCollider", root.transform, new Vector3(0, 0.8f, 0), new Vector3(0.8f, 1.6f, 0.8f));
+        player.HeadCollider = Box("HeadCollider", root.transform, new Vector3(0, 0.85f, 0), new Vector3(0.5f, 0.5f, 0.5f));
+        player.BodyCollider = Box("BodyCollider", root.transform, new Vector3(0, -0.2f, 0), new Vector3(0.8f, 1.6f, 0.8f));
         player.PointLight_Weapon = Child("PointLight_Weapon", root.transform, false);
         player.PointLight_Weapon.AddComponent<Light>();
         player.PointLight_Character = Child("PointLight_Character", root.transform, false);
