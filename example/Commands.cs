@@ -61,7 +61,7 @@ public static class Commands
         }
     }
 
-    // The first word names a scene object (its script of that name, else the object) or a type (its statics, else its Instance).
+    // The first word names a scene object (its script of that name, else the object) or a type, UnityEngine's by short name (its statics, else its Instance).
     static object Root(string name, out Type type)
     {
         GameObject found = EngineHost.Find(name);
@@ -72,7 +72,7 @@ public static class Commands
             type = target.GetType();
             return target;
         }
-        type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+        type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null);
         if (type == null)
             throw new ArgumentException("no scene object or type named " + name);
         return null;
@@ -191,6 +191,9 @@ public static class Commands
         MethodInfo method = member as MethodInfo;
         if (method == null)
             throw new ArgumentException(path + " is not a method");
+        // A generic method (ES2.Save true OutLine_On) takes its first argument's type.
+        if (method.IsGenericMethodDefinition)
+            method = method.MakeGenericMethod(Parse(rest.Split(' ')[0], typeof(object)).GetType());
         ParameterInfo[] parameters = method.GetParameters();
         object[] args = new object[parameters.Length];
         string[] words = rest.Split(' ', Math.Max(parameters.Length, 1), StringSplitOptions.RemoveEmptyEntries);

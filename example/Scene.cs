@@ -37,7 +37,7 @@ public static class Scene
 
         Photon_Z photon = Script<Photon_Z>();
         photon.Version = "1.0";
-        Script<UserSingleton>();
+        Script<UserSingleton>().ChatWindow_On = true;
         Script<ModuleMaster>();
         Script<PlayerLevel>().RewardPerLevel = 100;
         Script<Player_Property>();
@@ -70,6 +70,7 @@ public static class Scene
         area.center = new Vector3(1440, 540, 10);
         area.size = new Vector3(960, 1080, 1);
         Fill(hud);
+        hud.PopUp_HUD.SetActive(true);
         FindObject<UserSingleton>().UI_HUDCombat = hud;
 
         Room_Property room = Script<Room_Property>();
@@ -133,6 +134,7 @@ public static class Scene
         outGame.Intro_Ob.SetActive(true);
 
         CashShop shop = Script<CashShop>();
+        shop.CashShop_Window = outGame.CashShop_Ob;
         Fill(shop);
         Coupon coupon = Script<Coupon>();
         coupon.Reward_1_Amount_Ob = Child("Reward_1_Amount_Ob", coupon.transform, false);
@@ -153,7 +155,7 @@ public static class Scene
         ModuleMaster module = FindObject<ModuleMaster>();
         module.BackGroundButton = outGame.BackGroundButton_Popup;
         module.Windows = new[] { shop.CashShop_Window, review.Review_Window, review.Reward_Window, condition.PopUpWindow_ConditionEvent[0] };
-        outGame.PopUps = new[] { coupon.CouponInput_Pop, coupon.CouponReward_Display, shop.CashShop_Window };
+        outGame.PopUps = new[] { coupon.CouponInput_Pop, coupon.CouponReward_Display };
 
         Fill(photon);
         Fill(room);

@@ -253,6 +253,7 @@ public class Monster : MonoBehaviour {
 					} else {
 						Make_Outline_Empty ();
 					}
+					OutLine_On_Before = ES2.Load<bool> ("OutLine_On");
 					Step_OuLine = 2;
 				}
 			}

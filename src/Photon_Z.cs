@@ -205,7 +205,7 @@ public class Photon_Z : MonoBehaviour {
 		}
 
 		UI_OutGame.Instance.ServerLog.text = UI_OutGame.Instance.ServerLog.text + "\nCreateRoom_2_" + ES2.Load<string> ("GameMode") + "_" + ES2.Load<int> ("RoomTypeOrder") + value + "(283)";
-		PhotonNetwork.CreateRoom (string.Empty, roomOverV, TypedLobby.Default);
+		PhotonNetwork.CreateRoom (value, roomOverV, TypedLobby.Default);
 	}
 
 	void OnJoinedRoom() {

@@ -32,16 +32,15 @@ public class Review : MonoBehaviour
         //아직 최초 실행 할일이 없을 경우.
         if (ES2.Exists("didReviewTimeDay") == false)
         {
-            // First run only stores today's day of month and shows no prompt, so the earliest
+            // First run only stores today's date and shows no prompt, so the earliest
             // prompt comes on a later day.
-            string day = System.DateTime.Now.ToString("dd");
+            string day = System.DateTime.Now.ToString("yyyy-MM-dd");
             ES2.Save(day, "didReviewTimeDay");
         }
-        else if (System.DateTime.Now.ToString("dd") != ES2.Load<string>("didReviewTimeDay"))
+        else if (System.DateTime.Now.ToString("yyyy-MM-dd") != ES2.Load<string>("didReviewTimeDay"))
         {
-            // Only the two-digit day of month is compared, so a day with the same number in a
-            // later month counts as the same day.
-            string day = System.DateTime.Now.ToString("dd");
+            // The whole date is compared, so any later day shows the prompt.
+            string day = System.DateTime.Now.ToString("yyyy-MM-dd");
             ES2.Save(day, "didReviewTimeDay");
             Review_Window.SetActive(true);
             ModuleMaster.Instance.BackGroundButton.SetActive(true);

@@ -405,9 +405,8 @@ public class UI_HUDCombat : MonoBehaviour
 
     public void Set_Zombie_UIButton()
     {
-        // The zombie set walks only the first 8 entries, so a 9th element in any array keeps
-        // whatever state it had before.
-        for (int i = 0; i < 8; i++)
+        // The zombie set walks all 9 entries, like the viewing and human sets.
+        for (int i = 0; i < 9; i++)
         {
             Viewing_UIButton[i].SetActive(false);
             Human_UIButton[i].SetActive(false);
@@ -1645,8 +1644,8 @@ public class UI_HUDCombat : MonoBehaviour
     public void Do_CenterMassage_Up_Small(string massage)
     {
         Centermassage_Up_Small.text = massage;
-        // The small label uses the large label's duration setting.
-        CenterMassageTime_Small = CenterMassageTime_Set;
+        // The small label uses its own duration setting.
+        CenterMassageTime_Small = CenterMassageTime_Set_Small;
         Centermassage_Up_Small.gameObject.transform.localPosition = new Vector3(0, 0, 0);
     }
 

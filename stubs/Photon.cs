@@ -420,16 +420,16 @@ public static class PhotonNetwork
         {
             return false;
         }
-        if (Application.internetReachability == NetworkReachability.NotReachable)
-        {
-            busy = null;
-            state = ClientState.Disconnected;
-            Debug.Log("ConnectUsingSettings failed: network not reachable");
-            return false;
-        }
         state = ClientState.ConnectingToMasterserver;
+        // The connection is made on the next frame; with no network reachable by then it fails.
         Deliver(() =>
         {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                state = ClientState.Disconnected;
+                Debug.Log("ConnectUsingSettings failed: network not reachable");
+                return;
+            }
             state = ClientState.ConnectedToMaster;
             EngineHost.Broadcast("OnConnectedToMaster");
         });
@@ -847,10 +847,14 @@ public static class PhotonServer
         nextPlayerNumber = 1;
     }
 
-    /// <summary>Another client's room of that mode, with `players` players (the first is its master); returns its name.</summary>
+    /// <summary>
+    /// Another client's room of that mode, with `players` players (the first is its master, who has set the room's
+    /// starting properties, as Room_Property.RoomProperty_ini does); returns its name.
+    /// </summary>
     public static string AddRoom(string mode, int maxPlayers, int players = 1, bool open = true)
     {
-        Hashtable properties = new Hashtable() { { "r_mode", mode }, { "r_gameend", false } };
+        Hashtable properties = new Hashtable() { { "r_mode", mode }, { "r_oncombat", false }, { "r_gameend", false },
+            { "r_initime", 0.0 }, { "r_blueteamkill", 0 }, { "r_redteamkill", 0 }, { "r_peoplecount", 0 }, { "r_zombiecount", 0 } };
         Room made = PhotonNetwork.NewRoom(null, (byte)maxPlayers, open, true, properties);
         for (int i = 0; i < players; i++)
         {
@@ -868,7 +872,7 @@ public static class PhotonServer
             Debug.Log("AddPlayer " + nick + ": " + (mine == null ? "not in a room" : "the room is full"));
             return null;
         }
-        PhotonPlayer joining = new PhotonPlayer(false, nick);
+        PhotonPlayer joining = Joining(nick);
         PhotonNetwork.AddToRoom(mine, joining);
         PhotonNetwork.MakeCharacter(joining);
         PhotonNetwork.PostCallback(() => EngineHost.Broadcast("OnPhotonPlayerConnected", joining));
@@ -929,7 +933,15 @@ public static class PhotonServer
 
     private static PhotonPlayer NewPlayer()
     {
-        return new PhotonPlayer(false, "Player_" + nextPlayerNumber++);
+        return Joining("Player_" + nextPlayerNumber++);
+    }
+
+    // Another player comes with what its own client sets on joining (Room_Property.PlayerProperty_ini).
+    private static PhotonPlayer Joining(string nick)
+    {
+        PhotonPlayer joining = new PhotonPlayer(false, nick);
+        joining.SetCustomProperties(new Hashtable() { { "p_gamestep", 0 }, { "p_kill", 0 }, { "p_dead", 0 }, { "p_assist", 0 }, { "p_exp", 1 } });
+        return joining;
     }
 
     private static PhotonPlayer Find(string nick)

@@ -21,6 +21,9 @@ static class Play
     {
         PhotonServer.Reset();
         EngineHost.SetTouches();
+        foreach (string key in new[] { "w", "a", "s", "d", "f", "v", "r", "space", "1", "2", "3", "4" })
+            EngineHost.SetKey(key, false);
+        EngineHost.Quit = false;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Program.Start(Save);
         Do(lines);

@@ -1,0 +1,157 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+public class ControlTests
+{
+    const string P = "PlayerController_Z.", H = "UI_HUDCombat.";
+
+    // Play.Start leaves keys an earlier test held down: lift them.
+    static void Start(params string[] lines)
+    {
+        foreach (string key in "w a s d f v r space 1 2 3 4".Split(' '))
+            EngineHost.SetKey(key, false);
+        Play.Start(lines);
+    }
+
+    static void Combat(params string[] lines)
+    {
+        Start("frames 20", H + "Do_PlayDirect", "frames 2");
+        Play.Do(lines);
+    }
+
+    static float Number(string path) => (float)Math.Round(float.Parse(Play.Get(path), CultureInfo.InvariantCulture), 3);
+
+    static string Get(string a, string b) => Play.Get(a) + "|" + Play.Get(b);
+
+    static float Aim() => Number(H + "AimSize");
+
+    [Fact]
+    public void Keys_move_and_lift_while_viewing()
+    {
+        Start("frames 20", H + "EnterRoom", "frames 2");
+        float z = Number(P + "transform.position.z");
+        Play.Do("key w", "frames 5", "up w");
+        Assert.Equal(z + 4.5f, Number(P + "transform.position.z"));
+        Play.Do("key f", "frames 5", "up f");
+        Assert.Equal("4.5", Play.Get(P + "Speed_Int"));
+        Assert.Equal(2.5f, Number(P + "transform.position.y"));
+    }
+
+    [Fact]
+    public void A_drag_on_the_rotation_area_turns()
+    {
+        Combat("touch 1500 500 Began", "frames 1", "touch 1600 480 Moved", "frames 1");
+        Assert.Equal("20", Play.Get(P + "transform.eulerAngles.y"));
+        Assert.Equal(4, Number(P + "MainCamera.transform.localEulerAngles.x"));
+        Play.Do("touch", "frames 3");
+        Assert.Equal("20", Play.Get(P + "transform.eulerAngles.y"));
+    }
+
+    [Fact]
+    public void A_number_key_equips_the_saved_weapon()
+    {
+        Start("frames 20");
+        ES2.Save(9, "Equip_2");
+        Play.Do(H + "Do_PlayDirect", "frames 2", H + "ZoomInOut", "frames 30", "key 2", "frames 1");
+        Assert.Equal("9|2", Get(P + "EquipedWeapon", P + "WeaponType_int"));
+        Assert.Equal("False, True, False, False|60", Get(H + "WeaponSlot", P + "MainCamera.fieldOfView"));
+        Assert.Equal("Weapon_9|64", Get("WeaponSlot_Image_1.spriteName", "WeaponSlot_Image_1.height"));
+    }
+
+    [Fact]
+    public void Zoom_steps_to_the_scope_and_back()
+    {
+        Combat(H + "ZoomInOut", "frames 30");
+        Assert.Equal("10", Play.Get(P + "MainCamera.fieldOfView"));
+        Assert.Equal("True|False", Get(H + "Scope", H + "RoundAim"));
+        Play.Do(H + "ZoomInOut", "frames 30");
+        Assert.Equal("60", Play.Get(P + "MainCamera.fieldOfView"));
+        Assert.Equal("False|True", Get(H + "Scope", H + "RoundAim"));
+    }
+
+    [Fact]
+    public void Holding_attack_plays_the_clip_events()
+    {
+        Combat("key r", "frames 2");
+        Assert.Equal(12, Aim());
+        Play.Do("frames 2");
+        Assert.Equal(6, Aim());
+        CharacterSettingManager manager = PlayerController_Z.Instance.Model.GetComponent<CharacterSettingManager>();
+        Assert.True(manager.ImpackReady);
+        Play.Do("frames 2");
+        Assert.True(manager.AttackEnd_b);
+        Assert.Equal("True", Play.Get("Model.AttackEnd_b"));
+        Play.Do("up r", "frames 4");
+        Assert.Equal(0, Aim());
+        Play.Do(H + "Press_Attack", "frames 2");
+        Assert.Equal(12, Aim());
+    }
+
+    [Fact]
+    public void A_shot_hurts_a_monster_a_head_shot_kills()
+    {
+        Combat("Monster_0.CurHP = 25", "Monster_0.Alive = true", "Monster_0.transform.position = 0,0,-4", "key r", "frames 5");
+        Assert.Equal("15|[FF1A1A]HIT", Get("Monster_0.CurHP", H + "Hit_Text_T"));
+        Play.Do("Monster_0.transform.position = 0,-0.3,-4", "frames 5");
+        Assert.Equal("-5|[FFE016]HIT", Get("Monster_0.CurHP", H + "Hit_Text_T"));
+        Play.Do("frames 1");
+        Assert.Equal("True", Play.Get(H + "Dead"));
+    }
+
+    [Fact]
+    public void Space_or_the_button_jumps_once()
+    {
+        Combat("key space", "frames 1", "up space");
+        Assert.Equal("False|(0.0, 1.4, -8.0)", Get(H + "JumpButtonDown", P + "transform.position"));
+        Play.Do("frames 10", H + "Button_Jump", "frames 1");
+        Assert.Equal("False|(0.0, 1.4, -8.0)", Get(H + "JumpButtonDown", P + "transform.position"));
+    }
+
+    [Theory]
+    [InlineData("key w", "9", "(0.0, 0.0, 9.0)")]
+    [InlineData("key a|key s", "9", "(-9.0, 0.0, 0.0)")]
+    [InlineData("key s", "6", "(0.0, 0.0, -6.0)")]
+    [InlineData("30,40,0", "9", "(5.4, 0.0, 7.2)")]
+    [InlineData("40,30,0", "7.5", "(6.0, 0.0, 4.5)")]
+    [InlineData("30,-40,0", "4.5", "(2.7, 0.0, -3.6)")]
+    public void Speed_codes(string input, string speed, string run)
+    {
+        Combat(input.StartsWith("key") ? input.Split('|') : new[] { H + "Stick.localPosition = " + input, H + "Press_Move" });
+        Play.Do("frames 1");
+        Assert.Equal(speed + "|" + run, Get(P + "Speed_Int", P + "RunVector"));
+    }
+
+    [Fact]
+    public void The_crosshair_stays_within_0_and_40()
+    {
+        Combat("key r");
+        float most = 0;
+        for (int i = 0; i < 60; i++)
+        {
+            Play.Do("frames 1");
+            most = Math.Max(most, Aim());
+        }
+        Assert.Equal(40, most);
+        Play.Do("up r", "frames 2");
+        float open = Aim();
+        Play.Do("Model.Impack 0");
+        Assert.Equal(open - 12, Aim());
+        Play.Do("frames 5");
+        Assert.Equal(0, Aim());
+        Assert.Equal("(0.0, 8.0, 0.0)", Play.Get(H + "CrossAim_Up.localPosition"));
+    }
+
+    [Fact]
+    public void The_lowest_number_key_wins()
+    {
+        Start("frames 20");
+        ES2.Save(5, "Equip_2");
+        ES2.Save(3, "Equip_3");
+        Play.Do(H + "Do_PlayDirect", "frames 2", "key 4", "key 3", "key 2", "frames 1");
+        Assert.Equal("5|False, True, False, False", Get(P + "EquipedWeapon", H + "WeaponSlot"));
+        Play.Do("up 2", "frames 1");
+        Assert.Equal("3|False, False, True, False", Get(P + "EquipedWeapon", H + "WeaponSlot"));
+    }
+}
