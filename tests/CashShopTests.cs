@@ -7,17 +7,6 @@ using Xunit;
 
 public class CashShopTests
 {
-    // The lines' log (Debug.Log writes to standard output).
-    static string Log(params string[] lines)
-    {
-        TextWriter before = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try { Play.Do(lines); }
-        finally { Console.SetOut(before); }
-        return log.ToString();
-    }
-
     // The store's own answer, paid: only a test makes it.
     static void Pay(string id)
     {
@@ -39,8 +28,8 @@ public class CashShopTests
         Assert.Equal("False", Play.Get("Coupon.CouponInput_Pop"));
         Assert.Equal("True", Play.Get("CashShop.CashShop_Window"));
 
-        Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gold_1600', PurchaseFailureReason: PaymentDeclined", Log("CashShop.Button_Buy_Gold_1600", "frames 1"));
-        Assert.Contains("not found", Log("CashShop.Button_Buy_Gold_100", "frames 1"));
+        Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gold_1600', PurchaseFailureReason: PaymentDeclined", Play.Log("CashShop.Button_Buy_Gold_1600", "frames 1"));
+        Assert.Contains("not found", Play.Log("CashShop.Button_Buy_Gold_100", "frames 1"));
         Assert.False(ES2.Exists("Gold"));
         Assert.False(ES2.Exists("NoAds"));
     }
@@ -49,13 +38,13 @@ public class CashShopTests
     public void A_paid_starter_package_adds_gold_stops_ads_and_closes_the_shop()
     {
         Play.Start("frames 2", "CashShop.Open_CashShop_Window");
-        Assert.Contains("Interstitial ad requested", Log("Admop_Ads.ShowInterstitialAd"));
+        Assert.Contains("Interstitial ad requested", Play.Log("Admop_Ads.ShowInterstitialAd"));
         Pay("starterpackage");
         Assert.Equal("1500", Play.Get("UI_OutGame.Gold_T"));
         Assert.True(ES2.Load<bool>("Bought_StarterPackage"));
         Assert.Equal("False", Play.Get("CashShop.CashShop_Window"));
         Assert.Equal("False", Play.Get("UI_OutGame.BackGroundButton_Popup"));
-        Assert.Equal("", Log("Admop_Ads.ShowInterstitialAd"));
+        Assert.Equal("", Play.Log("Admop_Ads.ShowInterstitialAd"));
     }
 
     [Fact]
@@ -73,8 +62,8 @@ public class CashShopTests
         // The store's references are static: forget an earlier test's store, as a fresh launch would.
         typeof(CashShop).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Play.Start();
-        Assert.Contains("RestorePurchases FAIL. Not initialized.", Log("CashShop.RestorePurchase"));
-        Assert.Contains("Not supported on this platform. Current = LinuxPlayer", Log("frames 2", "CashShop.RestorePurchase"));
+        Assert.Contains("RestorePurchases FAIL. Not initialized.", Play.Log("CashShop.RestorePurchase"));
+        Assert.Contains("Not supported on this platform. Current = LinuxPlayer", Play.Log("frames 2", "CashShop.RestorePurchase"));
     }
 
     [Theory]
@@ -111,7 +100,7 @@ public class CashShopTests
     {
         Play.Start("frames 2");
         Pay("starterpackage");
-        Assert.DoesNotContain("Purchasing product", Log("CashShop.Button_Buy_StarterPackage"));
+        Assert.DoesNotContain("Purchasing product", Play.Log("CashShop.Button_Buy_StarterPackage"));
         Assert.Equal("Already purchase", Play.Get("UI_HUDCombat.Centermassage_Up"));
         Assert.Equal(1500, ES2.Load<int>("Gold"));
     }

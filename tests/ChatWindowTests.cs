@@ -5,16 +5,6 @@ using Xunit;
 
 public class ChatWindowTests
 {
-    static string Logged(params string[] lines)
-    {
-        TextWriter was = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try { Play.Do(lines); }
-        finally { Console.SetOut(was); }
-        return log.ToString();
-    }
-
     const string Welcome = "[00ff00]Welcome to Zombie Town!! enjoy better with your frineds";
 
     [Fact]
@@ -76,7 +66,7 @@ public class ChatWindowTests
     {
         Play.Start("frames 20", "UI_HUDCombat.Button_Quit", "EngineHost.Quit = false");
         Assert.Equal("True False", Play.Get("UI_HUDCombat.AppQuit") + " " + Play.Get("UI_HUDCombat.GameQuit"));
-        Assert.Contains("Application.Quit", Logged("UI_HUDCombat.Button_AppQuit"));
+        Assert.Contains("Application.Quit", Play.Log("UI_HUDCombat.Button_AppQuit"));
         Assert.True(EngineHost.Quit);
     }
 
@@ -84,7 +74,7 @@ public class ChatWindowTests
     public void Other_game_opens_its_store_and_its_pop_up()
     {
         Play.Start("frames 20");
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.ZenvoLin.Clicker", Logged("OtherGame.Go_RaisingHeroes"));
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.ZenvoLin.Clicker", Play.Log("OtherGame.Go_RaisingHeroes"));
         Play.Do("OtherGame.Open_OtherGame_PopUp");
         Assert.Equal("True", Play.Get("OtherGame.OtherGame_PopUp"));
     }
@@ -107,7 +97,7 @@ public class ChatWindowTests
         Assert.Contains("\n[00ff00]" + enter, Play.Get("UI_HUDCombat.TextList"));
         Assert.Equal(ad, !PhotonNetwork.isMasterClient);
 
-        string said = Logged("UI_HUDCombat.Do_PlayDirect", "frames 5", "UI_HUDCombat.Button_Quit");
+        string said = Play.Log("UI_HUDCombat.Do_PlayDirect", "frames 5", "UI_HUDCombat.Button_Quit");
         Assert.Equal(ad, said.Contains("Interstitial ad requested"));
         Assert.Equal("True False", Play.Get("UI_HUDCombat.GameQuit") + " " + Play.Get("UI_HUDCombat.AppQuit"));
     }

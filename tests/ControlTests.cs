@@ -23,8 +23,6 @@ public class ControlTests
 
     static float Number(string path) => (float)Math.Round(float.Parse(Play.Get(path), CultureInfo.InvariantCulture), 3);
 
-    static string Get(string a, string b) => Play.Get(a) + "|" + Play.Get(b);
-
     static float Aim() => Number(H + "AimSize");
 
     [Fact]
@@ -55,9 +53,9 @@ public class ControlTests
         Start("frames 20");
         ES2.Save(9, "Equip_2");
         Play.Do(H + "Do_PlayDirect", "frames 2", H + "ZoomInOut", "frames 30", "key 2", "frames 1");
-        Assert.Equal("9|2", Get(P + "EquipedWeapon", P + "WeaponType_int"));
-        Assert.Equal("False, True, False, False|60", Get(H + "WeaponSlot", P + "MainCamera.fieldOfView"));
-        Assert.Equal("Weapon_9|64", Get("WeaponSlot_Image_1.spriteName", "WeaponSlot_Image_1.height"));
+        Assert.Equal("9|2", Play.Get(P + "EquipedWeapon", P + "WeaponType_int"));
+        Assert.Equal("False, True, False, False|60", Play.Get(H + "WeaponSlot", P + "MainCamera.fieldOfView"));
+        Assert.Equal("Weapon_9|64", Play.Get("WeaponSlot_Image_1.spriteName", "WeaponSlot_Image_1.height"));
     }
 
     [Fact]
@@ -65,10 +63,10 @@ public class ControlTests
     {
         Combat(H + "ZoomInOut", "frames 30");
         Assert.Equal("10", Play.Get(P + "MainCamera.fieldOfView"));
-        Assert.Equal("True|False", Get(H + "Scope", H + "RoundAim"));
+        Assert.Equal("True|False", Play.Get(H + "Scope", H + "RoundAim"));
         Play.Do(H + "ZoomInOut", "frames 30");
         Assert.Equal("60", Play.Get(P + "MainCamera.fieldOfView"));
-        Assert.Equal("False|True", Get(H + "Scope", H + "RoundAim"));
+        Assert.Equal("False|True", Play.Get(H + "Scope", H + "RoundAim"));
     }
 
     [Fact]
@@ -93,9 +91,9 @@ public class ControlTests
     public void A_shot_hurts_a_monster_a_head_shot_kills()
     {
         Combat("Monster_0.CurHP = 25", "Monster_0.Alive = true", "Monster_0.transform.position = 0,0,-4", "key r", "frames 5");
-        Assert.Equal("15|[FF1A1A]HIT", Get("Monster_0.CurHP", H + "Hit_Text_T"));
+        Assert.Equal("15|[FF1A1A]HIT", Play.Get("Monster_0.CurHP", H + "Hit_Text_T"));
         Play.Do("Monster_0.transform.position = 0,-0.3,-4", "frames 5");
-        Assert.Equal("-5|[FFE016]HIT", Get("Monster_0.CurHP", H + "Hit_Text_T"));
+        Assert.Equal("-5|[FFE016]HIT", Play.Get("Monster_0.CurHP", H + "Hit_Text_T"));
         Play.Do("frames 1");
         Assert.Equal("True", Play.Get(H + "Dead"));
     }
@@ -104,9 +102,9 @@ public class ControlTests
     public void Space_or_the_button_jumps_once()
     {
         Combat("key space", "frames 1", "up space");
-        Assert.Equal("False|(0.0, 1.4, -8.0)", Get(H + "JumpButtonDown", P + "transform.position"));
+        Assert.Equal("False|(0.0, 1.4, -8.0)", Play.Get(H + "JumpButtonDown", P + "transform.position"));
         Play.Do("frames 10", H + "Button_Jump", "frames 1");
-        Assert.Equal("False|(0.0, 1.4, -8.0)", Get(H + "JumpButtonDown", P + "transform.position"));
+        Assert.Equal("False|(0.0, 1.4, -8.0)", Play.Get(H + "JumpButtonDown", P + "transform.position"));
     }
 
     [Theory]
@@ -120,7 +118,7 @@ public class ControlTests
     {
         Combat(input.StartsWith("key") ? input.Split('|') : new[] { H + "Stick.localPosition = " + input, H + "Press_Move" });
         Play.Do("frames 1");
-        Assert.Equal(speed + "|" + run, Get(P + "Speed_Int", P + "RunVector"));
+        Assert.Equal(speed + "|" + run, Play.Get(P + "Speed_Int", P + "RunVector"));
     }
 
     [Fact]
@@ -150,8 +148,8 @@ public class ControlTests
         ES2.Save(5, "Equip_2");
         ES2.Save(3, "Equip_3");
         Play.Do(H + "Do_PlayDirect", "frames 2", "key 4", "key 3", "key 2", "frames 1");
-        Assert.Equal("5|False, True, False, False", Get(P + "EquipedWeapon", H + "WeaponSlot"));
+        Assert.Equal("5|False, True, False, False", Play.Get(P + "EquipedWeapon", H + "WeaponSlot"));
         Play.Do("up 2", "frames 1");
-        Assert.Equal("3|False, False, True, False", Get(P + "EquipedWeapon", H + "WeaponSlot"));
+        Assert.Equal("3|False, False, True, False", Play.Get(P + "EquipedWeapon", H + "WeaponSlot"));
     }
 }

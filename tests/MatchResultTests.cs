@@ -21,20 +21,8 @@ public class MatchResultTests
     static string Zombie(int seed)
     {
         Join("Join_HvsZ_Room", PunTeams.Team.none);
-        return Logged(S + "r_peoplecount 2", "Random.InitState " + seed, "frames 110");
+        return Play.Log(S + "r_peoplecount 2", "Random.InitState " + seed, "frames 110");
     }
-
-    static string Logged(params string[] lines)
-    {
-        TextWriter output = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        Play.Do(lines);
-        Console.SetOut(output);
-        return log.ToString();
-    }
-
-    static string Get(params string[] paths) => string.Join("|", paths.Select(Play.Get));
 
     [Fact]
     public void Team_battle_counts_a_death_ends_at_ten_and_ranks_the_score()
@@ -46,15 +34,15 @@ public class MatchResultTests
         PhotonNetwork.playerList.First(p => p.NickName == "Player_1").SetTeam(PunTeams.Team.red);
         Play.Do(H + "Do_PlayDirect", "frames 2", "PhotonServer.SetPlayerProperty Bob p_kill 3",
             "PhotonServer.SetPlayerProperty Player_1 p_kill 1", S + "r_redteamkill 8", P + "Dead_fromMonster", "frames 1");
-        Assert.Equal("False|Team A|9|9|False", Get(R + "isMaster", P + "PlayerTag", R + "r_redteamkill", H + "Score_Bteam_InHUD", R + "GameEnd_Did"));
+        Assert.Equal("False|Team A|9|9|False", Play.Get(R + "isMaster", P + "PlayerTag", R + "r_redteamkill", H + "Score_Bteam_InHUD", R + "GameEnd_Did"));
         Assert.Equal(1, PhotonNetwork.player.CustomProperties["p_dead"]);
 
         Play.Do(S + "r_redteamkill 10", "frames 1");
-        Assert.Equal("DEFEAT|Reward Coin : 30", Get(H + "RedText", H + "Reward_GameOver_T"));
+        Assert.Equal("DEFEAT|Reward Coin : 30", Play.Get(H + "RedText", H + "Reward_GameOver_T"));
         Assert.Equal(30, ES2.Load<int>("Gold"));
 
-        Assert.Contains("Interstitial ad requested", Logged("frames 50"));
-        Assert.Equal("True|Bob, Player_1, , , , , , |3, 1, , , , , , ", Get(H + "PopUp_Score", H + "Name_Bteam", H + "Kill_Bteam"));
+        Assert.Contains("Interstitial ad requested", Play.Log("frames 50"));
+        Assert.Equal("True|Bob, Player_1, , , , , , |3, 1, , , , , , ", Play.Get(H + "PopUp_Score", H + "Name_Bteam", H + "Kill_Bteam"));
     }
 
     [Fact]
@@ -62,7 +50,7 @@ public class MatchResultTests
     {
         Assert.Contains("RPC TurnZombie to Bob", Zombie(2));
         Play.Do(S + "r_peoplecount 1", S + "r_zombiecount 1", "frames 1", P + "Dead_fromMonster", "frames 1");
-        Assert.Equal("Team B|0|2|" + All + "|Zombie Win|Reward Coin : 100", Get(P + "PlayerTag", R + "r_peoplecount",
+        Assert.Equal("Team B|0|2|" + All + "|Zombie Win|Reward Coin : 100", Play.Get(P + "PlayerTag", R + "r_peoplecount",
             R + "r_zombiecount", H + "Zombie_UIButton", H + "RedText", H + "Bottom_GameOver_T"));
         Assert.Equal(100, ES2.Load<int>("Gold"));
 
@@ -84,7 +72,7 @@ public class MatchResultTests
         Assert.Equal("[7AFF7B]#1. " + me + " (1)\n#2. Bob (0)", Play.Get(H + "UserList_Sort_T"));
 
         Play.Do("frames 100");
-        Assert.Equal("True|None|" + All + "|" + All.Replace("True", "False"), Get(R + "r_oncombat", P + "PlayerTag", H + "Zombie_UIButton", H + "Human_UIButton"));
+        Assert.Equal("True|None|" + All + "|" + All.Replace("True", "False"), Play.Get(R + "r_oncombat", P + "PlayerTag", H + "Zombie_UIButton", H + "Human_UIButton"));
         Assert.True(PlayerController_Z.Instance.Animator.GetBool("Zombie_b"));
     }
 
@@ -97,7 +85,7 @@ public class MatchResultTests
     {
         Join("Join_HvsH_Room", bob);
         Play.Do(S + kills + " 10", "frames 1");
-        Assert.Equal(result + "|Reward Coin : " + coins, Get(P + "PlayerTag", H + "RedText", H + "Reward_GameOver_T"));
+        Assert.Equal(result + "|Reward Coin : " + coins, Play.Get(P + "PlayerTag", H + "RedText", H + "Reward_GameOver_T"));
         Assert.Equal(coins, ES2.Load<int>("Gold"));
     }
 
@@ -110,7 +98,7 @@ public class MatchResultTests
     {
         Zombie(seed);
         Play.Do(end.StartsWith("r_") ? S + end : end, "frames 1");
-        Assert.Equal(result + "|Reward Coin : " + coins, Get(P + "PlayerTag", H + "RedText", H + "Bottom_GameOver_T"));
+        Assert.Equal(result + "|Reward Coin : " + coins, Play.Get(P + "PlayerTag", H + "RedText", H + "Bottom_GameOver_T"));
         Assert.Equal(coins, ES2.Load<int>("Gold"));
     }
 

@@ -37,8 +37,20 @@ static class Play
         return answer;
     }
 
-    public static string Get(string path)
+    // The printed values of the paths, joined by "|".
+    public static string Get(params string[] paths)
     {
-        return Commands.Run("? " + path);
+        return string.Join("|", Array.ConvertAll(paths, path => Commands.Run("? " + path)));
+    }
+
+    // What the lines log (Debug.Log writes to standard output).
+    public static string Log(params string[] lines)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try { Do(lines); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
     }
 }

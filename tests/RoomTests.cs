@@ -100,12 +100,7 @@ public class RoomTests
         Is("True", "Room_Property.isMaster");
         Assert.Equal(new object[] { true, 0.0 }, Room_Property.Instance.PV.LastSent.ToArray());
         Start(ZvsZ);
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        Play.Do("PhotonServer.AddPlayer Bob", "frames 1");
-        Console.SetOut(console);
-        Assert.Contains("RPC Send_StageObject to Bob", log.ToString());
+        Assert.Contains("RPC Send_StageObject to Bob", Play.Log("PhotonServer.AddPlayer Bob", "frames 1"));
     }
 
     [Theory]
