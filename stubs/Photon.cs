@@ -90,7 +90,6 @@ public class RoomInfo
 {
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal PhotonPlayer master;
-    internal int nextActorId = 1;
     protected bool open = true;
     private readonly Hashtable properties = new Hashtable();
 
@@ -98,7 +97,6 @@ public class RoomInfo
     public bool IsOpen { get { return open; } }
     public bool IsVisible { get; internal set; }
     public byte MaxPlayers { get; internal set; }
-    public int PlayerCount { get { return players.Count; } }
     public int playerCount { get { return players.Count; } }
     public Hashtable CustomProperties { get { return properties; } }
     public Hashtable customProperties { get { return properties; } }
@@ -155,14 +153,10 @@ public class PhotonPlayer
     {
         IsLocal = isLocal;
         NickName = nickName;
-        ID = -1;
     }
 
     public string NickName { get; set; }
-    public int ID { get; internal set; }
     public bool IsLocal { get; private set; }
-    public bool isLocal { get { return IsLocal; } }
-    public bool IsMasterClient { get { return inRoom != null && inRoom.master == this; } }
     public Hashtable CustomProperties { get { return properties; } }
     public Hashtable customProperties { get { return properties; } }
 
@@ -197,23 +191,10 @@ public class PhotonPlayer
         object score = CustomProperties["score"];
         return score is int ? (int)score : 0;
     }
-
-    public override string ToString()
-    {
-        return NickName;
-    }
 }
 
 public class PhotonMessageInfo
 {
-    public PhotonPlayer sender;
-    public double timestamp;
-
-    public PhotonMessageInfo(PhotonPlayer sender, double timestamp)
-    {
-        this.sender = sender;
-        this.timestamp = timestamp;
-    }
 }
 
 public class PhotonStream
@@ -231,7 +212,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get; private set; }
-    public bool isReading { get { return !isWriting; } }
     public int Count { get { return data.Count; } }
 
     public void SendNext(object value)
@@ -252,9 +232,6 @@ public class PhotonStream
 
 public class PhotonView : MonoBehaviour
 {
-    private static int nextViewId = 1;
-
-    public int viewID;
     public PhotonPlayer owner;
     public ViewSynchronization synchronization;
     /// <summary>What the last OnPhotonSerializeView wrote (null until one ran).</summary>
@@ -266,19 +243,6 @@ public class PhotonView : MonoBehaviour
         get { return owner != null ? owner.IsLocal : PhotonNetwork.isMasterClient; }
     }
 
-    private void Awake()
-    {
-        AssignId();
-    }
-
-    internal void AssignId()
-    {
-        if (viewID == 0)
-        {
-            viewID = nextViewId++;
-        }
-    }
-
     // Each frame a view of mine in a room sends its state: the scripts write it into a stream.
     private void Update()
     {
@@ -287,7 +251,7 @@ public class PhotonView : MonoBehaviour
             return;
         }
         PhotonStream stream = new PhotonStream(true, null);
-        PhotonMessageInfo info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time);
+        PhotonMessageInfo info = new PhotonMessageInfo();
         foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
         {
             MethodInfo method = FindMethod(script.GetType(), "OnPhotonSerializeView", false);
@@ -584,7 +548,6 @@ public static class PhotonNetwork
         if (view != null)
         {
             view.owner = owner;
-            view.AssignId();
         }
     }
 
@@ -663,7 +626,6 @@ public static class PhotonNetwork
 
     internal static void AddToRoom(Room target, PhotonPlayer joining)
     {
-        joining.ID = target.nextActorId++;
         joining.inRoom = target;
         target.players.Add(joining);
         if (target.master == null)
@@ -683,7 +645,6 @@ public static class PhotonNetwork
         }
         left.players.Remove(leaving);
         leaving.inRoom = null;
-        leaving.ID = -1;
         DestroyObjects(leaving);
         if (left.master == leaving)
         {

@@ -230,21 +230,9 @@ namespace UnityEngine
             colors[name] = value;
         }
 
-        public Color GetColor(string name)
-        {
-            Color c;
-            return colors.TryGetValue(name, out c) ? c : new Color(0f, 0f, 0f, 0f);
-        }
-
         public void SetFloat(string name, float value)
         {
             floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            float f;
-            return floats.TryGetValue(name, out f) ? f : 0f;
         }
 
         internal void CopyTo(MaterialPropertyBlock dest)
@@ -262,11 +250,6 @@ namespace UnityEngine
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
             properties.CopyTo(block);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            block.CopyTo(dest);
         }
     }
 
@@ -414,7 +397,6 @@ namespace UnityEngine.AI
         bool hasTarget;
 
         public float speed = 3.5f;
-        public float stoppingDistance;
 
         public Vector3 destination
         {
@@ -428,7 +410,7 @@ namespace UnityEngine.AI
 
         void Update()
         {
-            if (!hasTarget || Vector3.Distance(transform.position, target) <= stoppingDistance)
+            if (!hasTarget)
             {
                 return;
             }

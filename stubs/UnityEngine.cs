@@ -178,12 +178,6 @@ namespace UnityEngine
             return c;
         }
 
-        // Calls the method on every script of this object (no error when none has it).
-        public void SendMessage(string methodName, object value = null)
-        {
-            EngineHost.SendMessage(this, methodName, value);
-        }
-
         public static GameObject Find(string name)
         {
             foreach (GameObject o in EngineHost.objects)
@@ -262,31 +256,11 @@ namespace UnityEngine
             object result = EngineHost.Call(this, methodName, new object[] { value });
             return result is IEnumerator routine ? StartCoroutine(routine) : null;
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in EngineHost.coroutines)
-            {
-                if (co.owner == this)
-                {
-                    co.done = true;
-                }
-            }
-        }
     }
 
     public class Transform : Component
     {
         private Transform parentTransform;
-        private readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; } = Vector3.zero;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
@@ -297,39 +271,14 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
+        // The world position and rotation stay, as Unity's default.
         public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
-        }
-
-        public void SetParent(Transform newParent, bool worldPositionStays)
         {
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
-            if (!(parentTransform is null))
-            {
-                parentTransform.children.Remove(this);
-            }
             parentTransform = newParent;
-            if (!(newParent is null))
-            {
-                newParent.children.Add(this);
-            }
-            if (worldPositionStays)
-            {
-                position = worldPosition;
-                rotation = worldRotation;
-            }
+            position = worldPosition;
+            rotation = worldRotation;
             EngineHost.AwakePending();
         }
 
@@ -420,20 +369,9 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers.x, eulers.y, eulers.z);
-        }
-
         public void Rotate(float x, float y, float z)
         {
             localRotation = localRotation * Quaternion.Euler(x, y, z);
-        }
-
-        // World space (Unity's default is the transform's own axes).
-        public void Translate(Vector3 translation)
-        {
-            position = position + translation;
         }
 
         private static Quaternion Inverse(Quaternion q)
@@ -495,11 +433,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
         }
     }
 
