@@ -191,6 +191,11 @@ public class PhotonPlayer
         object score = CustomProperties["score"];
         return score is int ? (int)score : 0;
     }
+
+    public override string ToString()
+    {
+        return NickName;
+    }
 }
 
 public class PhotonMessageInfo
@@ -308,6 +313,12 @@ public class PhotonView : MonoBehaviour
 
     private void Invoke(string methodName, object[] parameters)
     {
+        // A client sends no RPC outside a room.
+        if (PhotonNetwork.room == null)
+        {
+            Debug.Log("RPC " + methodName + " dropped: not in a room");
+            return;
+        }
         bool found = false;
         foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
         {
