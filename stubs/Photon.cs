@@ -256,15 +256,7 @@ public class PhotonView : MonoBehaviour
             return;
         }
         PhotonStream stream = new PhotonStream(true, null);
-        PhotonMessageInfo info = new PhotonMessageInfo();
-        foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
-        {
-            MethodInfo method = FindMethod(script.GetType(), "OnPhotonSerializeView", false);
-            if (method != null)
-            {
-                method.Invoke(script, new object[] { stream, info });
-            }
-        }
+        EngineHost.SendMessage(gameObject, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
         LastSent = stream;
     }
 
@@ -322,7 +314,7 @@ public class PhotonView : MonoBehaviour
         bool found = false;
         foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
         {
-            MethodInfo method = FindMethod(script.GetType(), methodName, true);
+            MethodInfo method = FindRpc(script.GetType(), methodName);
             if (method == null)
             {
                 continue;
@@ -337,14 +329,14 @@ public class PhotonView : MonoBehaviour
         }
     }
 
-    private static MethodInfo FindMethod(Type type, string name, bool rpcOnly)
+    private static MethodInfo FindRpc(Type type, string name)
     {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
         {
             foreach (MethodInfo method in t.GetMethods(flags))
             {
-                if (method.Name == name && (!rpcOnly || method.IsDefined(typeof(PunRPC), false)))
+                if (method.Name == name && method.IsDefined(typeof(PunRPC), false))
                 {
                     return method;
                 }
