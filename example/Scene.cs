@@ -71,6 +71,8 @@ public static class Scene
         area.size = new Vector3(960, 1080, 1);
         Fill(hud);
         hud.PopUp_HUD.SetActive(true);
+        hud.RoundAim.SetActive(true);
+        hud.Point.SetActive(true);
         FindObject<UserSingleton>().UI_HUDCombat = hud;
 
         Room_Property room = Script<Room_Property>();
@@ -145,7 +147,7 @@ public static class Scene
         Fill(coupon);
         Review review = Script<Review>();
         review.Rewards = 100;
-        review.ReviewURL_Android = "market://details?id=com.zombietown.game";
+        review.ReviewURL_Android = "market://details?id=example.review";
         Fill(review);
         ConditionPopUp condition = Script<ConditionPopUp>();
         condition.EventName_ConditionEvent = new[] { "LevelUp" };

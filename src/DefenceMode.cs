@@ -110,6 +110,7 @@ public class DefenceMode : MonoBehaviour
         Monsters[i].MaxHP = Monsters[i].MaxHP_Set;
         Monsters[i].CurHP = Monsters[i].MaxHP_Set;
         Monsters[i].Alive = true;
+        Monsters[i].monsterstate = Monster.MonsterState.idle;
       }
     }
   }

@@ -7,7 +7,7 @@ using System.Linq;
 /// The player's character (prefab "Character"). The local one (its PhotonView is mine) is Instance:
 /// it starts the room's parts on Start, follows the HUD's stage into its own stage, moves, turns,
 /// jumps and shoots by the HUD's input, takes damage from monsters, dies and comes back. Other
-/// players' characters only join the combat player list.
+/// players' characters join the combat player list and carry their owner's team tag.
 /// </summary>
 public class PlayerController_Z : MonoBehaviour
 {
@@ -98,7 +98,7 @@ public class PlayerController_Z : MonoBehaviour
 
     /// <summary>
     /// The local character's start in a room: room and player properties, the stage objects, the
-    /// user list, the timers, and the HUD's lobby layout.
+    /// user list, and the HUD's lobby layout.
     /// </summary>
     void Ini_Character()
     {
@@ -111,15 +111,6 @@ public class PlayerController_Z : MonoBehaviour
         Room_Property.Instance.UserList_ini();
         Room_Property.Instance.PlayerZ_On = true;
 
-        // The master counts the waiting time down (Check_Time); the others take it from the
-        // master's start time.
-        Room_Property.Instance.OnTimer = true;
-        if (Room_Property.Instance.isMaster)
-        {
-            Room_Property.Instance.StartLeaveTime = Room_Property.Instance.WaitingTimeToStart;
-        }
-        Room_Property.Instance.IniTime_Other();
-
         UI_HUDCombat.Instance.Started = true;
         UI_HUDCombat.Instance.MainScene();
         UI_HUDCombat.Instance.Enter_Massage();
@@ -129,7 +120,10 @@ public class PlayerController_Z : MonoBehaviour
     void Update()
     {
         if (!PV.isMine)
+        {
+            Set_OwnerTag();
             return;
+        }
 
         Check_Step();
 
@@ -160,9 +154,24 @@ public class PlayerController_Z : MonoBehaviour
         Check_Attack();
     }
 
+    // Another player's character carries its owner's team tag, as the owner's own copy does, so
+    // the monsters recognize it.
+    void Set_OwnerTag()
+    {
+        if (PV.owner.GetTeam() == PunTeams.Team.blue)
+        {
+            gameObject.tag = "Team A";
+        }
+        else if (PV.owner.GetTeam() == PunTeams.Team.red)
+        {
+            gameObject.tag = "Team B";
+        }
+    }
+
     /// <summary>
     /// Step_InPlayer follows Step_InRoom: viewing starts the viewing notice and the Play button
-    /// check; combat puts the player on a team, at its spawn, with the human buttons.
+    /// check; combat puts the player on a team, at its spawn, with the human buttons, and starts
+    /// the waiting time.
     /// </summary>
     void Check_Step()
     {
@@ -180,6 +189,16 @@ public class PlayerController_Z : MonoBehaviour
             Reset_Camera();
             Room_Property.Instance.ConfirmTeam();
             Move_ToSpawn();
+
+            // The master counts the waiting time down (Check_Time) once a player is in combat;
+            // the others take it from the master's start time.
+            Room_Property.Instance.OnTimer = true;
+            if (Room_Property.Instance.isMaster)
+            {
+                Room_Property.Instance.StartLeaveTime = Room_Property.Instance.WaitingTimeToStart;
+            }
+            Room_Property.Instance.IniTime_Other();
+
             UI_HUDCombat.Instance.Set_Human_UIButton();
             Set_HP_Display();
         }
@@ -208,10 +227,11 @@ public class PlayerController_Z : MonoBehaviour
         }
     }
 
-    // RunVector and Speed_Int come from the HUD's Move.
+    // RunVector and Speed_Int come from the HUD's Move, in the pad's axes: the character's
+    // facing turns them into the world.
     void Move_Character()
     {
-        Controller.Move(RunVector * Time.deltaTime);
+        Controller.Move(transform.rotation * RunVector * Time.deltaTime);
     }
 
     // The HUD's touch drag yaws the character and pitches the camera.

@@ -7,17 +7,9 @@ public class ControlTests
 {
     const string P = "PlayerController_Z.", H = "UI_HUDCombat.";
 
-    // Play.Start leaves keys an earlier test held down: lift them.
-    static void Start(params string[] lines)
-    {
-        foreach (string key in "w a s d f v r space 1 2 3 4".Split(' '))
-            EngineHost.SetKey(key, false);
-        Play.Start(lines);
-    }
-
     static void Combat(params string[] lines)
     {
-        Start("frames 20", H + "Do_PlayDirect", "frames 2");
+        Play.Start("frames 20", H + "Do_PlayDirect", "frames 2");
         Play.Do(lines);
     }
 
@@ -28,7 +20,7 @@ public class ControlTests
     [Fact]
     public void Keys_move_and_lift_while_viewing()
     {
-        Start("frames 20", H + "EnterRoom", "frames 2");
+        Play.Start("frames 20", H + "EnterRoom", "frames 2");
         float z = Number(P + "transform.position.z");
         Play.Do("key w", "frames 5", "up w");
         Assert.Equal(z + 4.5f, Number(P + "transform.position.z"));
@@ -48,9 +40,16 @@ public class ControlTests
     }
 
     [Fact]
+    public void Walking_follows_the_facing()
+    {
+        Combat("touch 1000 500 Began", "frames 1", "touch 1450 500 Moved", "frames 1", "touch", "key w", "frames 5", "up w");
+        Assert.Equal("90|(4.5, 1.0, -8.0)", Play.Get(P + "transform.eulerAngles.y", P + "transform.position"));
+    }
+
+    [Fact]
     public void A_number_key_equips_the_saved_weapon()
     {
-        Start("frames 20");
+        Play.Start("frames 20");
         ES2.Save(9, "Equip_2");
         Play.Do(H + "Do_PlayDirect", "frames 2", H + "ZoomInOut", "frames 30", "key 2", "frames 1");
         Assert.Equal("9|2", Play.Get(P + "EquipedWeapon", P + "WeaponType_int"));
@@ -59,9 +58,11 @@ public class ControlTests
     }
 
     [Fact]
-    public void Zoom_steps_to_the_scope_and_back()
+    public void Combat_shows_the_crosshair_and_zoom_steps_to_the_scope_and_back()
     {
-        Combat(H + "ZoomInOut", "frames 30");
+        Combat();
+        Assert.Equal("True|True", Play.Get(H + "RoundAim", H + "Point"));
+        Play.Do(H + "ZoomInOut", "frames 30");
         Assert.Equal("10", Play.Get(P + "MainCamera.fieldOfView"));
         Assert.Equal("True|False", Play.Get(H + "Scope", H + "RoundAim"));
         Play.Do(H + "ZoomInOut", "frames 30");
@@ -85,17 +86,6 @@ public class ControlTests
         Assert.Equal(0, Aim());
         Play.Do(H + "Press_Attack", "frames 2");
         Assert.Equal(12, Aim());
-    }
-
-    [Fact]
-    public void A_shot_hurts_a_monster_a_head_shot_kills()
-    {
-        Combat("Monster_0.CurHP = 25", "Monster_0.Alive = true", "Monster_0.transform.position = 0,0,-4", "key r", "frames 5");
-        Assert.Equal("15|[FF1A1A]HIT", Play.Get("Monster_0.CurHP", H + "Hit_Text_T"));
-        Play.Do("Monster_0.transform.position = 0,-0.3,-4", "frames 5");
-        Assert.Equal("-5|[FFE016]HIT", Play.Get("Monster_0.CurHP", H + "Hit_Text_T"));
-        Play.Do("frames 1");
-        Assert.Equal("True", Play.Get(H + "Dead"));
     }
 
     [Fact]
@@ -144,7 +134,7 @@ public class ControlTests
     [Fact]
     public void The_lowest_number_key_wins()
     {
-        Start("frames 20");
+        Play.Start("frames 20");
         ES2.Save(5, "Equip_2");
         ES2.Save(3, "Equip_3");
         Play.Do(H + "Do_PlayDirect", "frames 2", "key 4", "key 3", "key 2", "frames 1");

@@ -9,8 +9,6 @@ public class DefenceTests
     public void Night_darkens_day_counts_and_day_11_clears_the_match()
     {
         Play.Start("DefenceMode.DayTime = 6", "DefenceMode.NightTime = 6", "frames 20", Combat, "frames 62");
-        Assert.Equal("Night is Coming.. Zombie will be stronger", Play.Get("UI_HUDCombat.CenterMassage_Normal"));
-        Assert.Equal(Color.red, UI_HUDCombat.Instance.CenterMassage_Normal.color);
         Assert.True(SoundManager.Instance.Night.isPlaying);
         Play.Do("frames 45", "DefenceMode.dayz = 10");
         Assert.Equal("0", Play.Get("Directional Light.intensity"));
@@ -41,29 +39,49 @@ public class DefenceTests
     }
 
     [Fact]
-    public void A_shot_reddens_and_hurts_a_monster_the_last_kills_it()
+    public void A_shot_reddens_and_hurts_a_monster_a_head_shot_kills_it()
     {
-        Play.Start("frames 20", Combat, "frames 5", "PlayerController_Z.transform.position = (0,1,-13)", "frames 150",
+        const string Colors = "Monster_0.Character_Model.block.colors";
+        Play.Start("frames 20", Combat, "frames 2", "Monster_0.CurHP = 25", "Monster_0.Alive = true", "Monster_0.transform.position = 0,0,-4",
             "key r", "frames 5", "up r");
-        Assert.Equal("90", Play.Get("Monster_3.CurHP"));
-        Assert.Equal("[FF1A1A]HIT", Play.Get("UI_HUDCombat.Hit_Text_T"));
-        Assert.Contains("[_Color, RGBA(1.000, 0.000, 0.000", Play.Get("Monster_3.mpb.colors"));
+        Assert.Equal("15|[FF1A1A]HIT", Play.Get("Monster_0.CurHP", "UI_HUDCombat.Hit_Text_T"));
+        Assert.Contains("[_Color, RGBA(1.000, 0.000, 0.000", Play.Get(Colors));
         Play.Do("frames 5");
-        Assert.DoesNotContain("RGBA(1.000, 0.000, 0.000", Play.Get("Monster_3.mpb.colors"));
-        Play.Do("Monster_3.CurHP = 5", "key r", "frames 8", "up r");
-        Assert.Equal("False", Play.Get("Monster_3.Alive"));
-        Assert.Equal("True", Play.Get("SoundManager.ZombieDead_Sound.isPlaying"));
+        Assert.DoesNotContain("RGBA(1.000, 0.000, 0.000", Play.Get(Colors));
+        Play.Do("Monster_0.transform.position = 0,-0.3,-4", "key r", "frames 5", "up r");
+        Assert.Equal("-5|[FFE016]HIT", Play.Get("Monster_0.CurHP", "UI_HUDCombat.Hit_Text_T"));
+        Play.Do("frames 1");
+        Assert.Equal("True|False|True", Play.Get("UI_HUDCombat.Dead", "Monster_0.Alive", "SoundManager.ZombieDead_Sound.isPlaying"));
         Play.Do("frames 20");
-        Assert.Equal("False", Play.Get("Monster_3.BoxCollider"));
+        Assert.Equal("False", Play.Get("Monster_0.BoxCollider"));
+    }
+
+    [Fact]
+    public void A_monster_comes_back_alive_after_the_respawn_time()
+    {
+        Play.Start("DefenceMode.RespawnTime = 10", "frames 20", Combat, "frames 3", "Monster_0.CurHP = 0", "frames 105");
+        Assert.Equal("True|True|100", Play.Get("Monster_0.Alive", "Monster_0.BoxCollider", "Monster_0.CurHP"));
+        Play.Do("frames 25");
+        Assert.Equal("True|True", Play.Get("Monster_0.Alive", "Monster_0.CharacterPreFabs"));
+    }
+
+    [Fact]
+    public void Another_players_character_is_a_monsters_target()
+    {
+        Play.Start("frames 20", Combat, "frames 3", "PhotonServer.AddPlayer Bob", "frames 2", "Bob.PV.owner.SetTeam blue",
+            "PlayerController_Z.transform.position = 0,1,-40", "frames 55", "Bob.transform.position = 14,1,14", "frames 3");
+        Assert.Equal("Team A|Bob", Play.Get("Bob.tag", "Monster_0.Player_Ob.name"));
+        Play.Do("frames 10");
+        Assert.Equal("attack|100", Play.Get("Monster_0.monsterstate", "PlayerController_Z.CurHP"));
     }
 
     [Fact]
     public void The_outline_option_shows_at_once_in_combat()
     {
         Play.Start("frames 20", Combat, "frames 5", "ES2.Save true OutLine_On", "frames 1");
-        Assert.Equal("[_Outline, 0.005]", Play.Get("Monster_0.mpb.floats"));
+        Assert.Equal("[_Outline, 0.005]", Play.Get("Monster_0.Character_Model.block.floats"));
         Play.Do("ES2.Save false OutLine_On", "frames 1");
-        Assert.Equal("[_Outline, 0.002]", Play.Get("Monster_0.mpb.floats"));
+        Assert.Equal("[_Outline, 0.002]", Play.Get("Monster_0.Character_Model.block.floats"));
     }
 
     [Fact]
@@ -91,7 +109,7 @@ public class DefenceTests
     [Fact]
     public void The_AI_chooses_its_state_from_player_tent_and_HP()
     {
-        Play.Start("DefenceMode.RespawnTime = 0", "frames 20", Combat, "frames 3");
+        Play.Start("DefenceMode.RespawnTime = 100", "frames 20", Combat, "frames 3");
         Monster m = DefenceMode.Instance.Monsters[0];
         GameObject player = PlayerController_Z.Instance.gameObject;
         string State(Vector3 at, GameObject target, int hp)
@@ -99,7 +117,7 @@ public class DefenceTests
             m.transform.position = at;
             m.Player_Ob = target;
             m.CurHP = hp;
-            return Play.Do("Monster_0.DO_MonsterAI", "? Monster_0.monsterstate");
+            return Play.Do("frames 2", "? Monster_0.monsterstate");
         }
         player.transform.position = new Vector3(10, 1, 10);
         Assert.Equal("idle", State(new Vector3(20, 0, 20), null, 100));

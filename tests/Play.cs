@@ -12,7 +12,7 @@ static class Play
 
     public static void Start(params string[] lines)
     {
-        Save = Path.Combine(Path.GetTempPath(), "zombietown-" + Guid.NewGuid().ToString("N"));
+        Save = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
         Begin(lines);
     }
 

@@ -6,9 +6,9 @@ public class RoomTests
 {
     const string HvsH = "UI_HUDCombat.Join_HvsH_Room", HvsZ = "UI_HUDCombat.Join_HvsZ_Room", ZvsZ = "UI_HUDCombat.Join_ZvsZ_Room";
 
-    static void Is(string expected, string path)
+    static void Is(string expected, params string[] paths)
     {
-        Assert.Equal(expected, Play.Get(path));
+        Assert.Equal(expected, Play.Get(paths));
     }
 
     static void Start(string join, params string[] lines)
@@ -98,7 +98,7 @@ public class RoomTests
         Is("False", "Room_Property.isMaster");
         Play.Do("PhotonServer.RemovePlayer Player_1", "frames 2");
         Is("True", "Room_Property.isMaster");
-        Assert.Equal(new object[] { true, 0.0 }, Room_Property.Instance.PV.LastSent.ToArray());
+        Assert.Equal(new object[] { false, 0.0 }, Room_Property.Instance.PV.LastSent.ToArray());
         Start(ZvsZ);
         Assert.Contains("RPC Send_StageObject to Bob", Play.Log("PhotonServer.AddPlayer Bob", "frames 1"));
     }
@@ -121,10 +121,18 @@ public class RoomTests
         Start(HvsH, "UI_HUDCombat.Do_PlayDirect", "frames 150");
         Is("False", "Room_Property.r_oncombat");
         Play.Start("frames 20", "PhotonServer.AddRoom zombie 8 1", HvsZ, "frames 30");
-        Assert.InRange(Room_Property.Instance.StartLeaveTime + PhotonNetwork.time - Room_Property.Instance.r_initime, 9.8, 10.0);
-        Play.Do("UI_HUDCombat.EnterRoom", "PhotonServer.SetRoomProperty r_oncombat true", "frames 2");
+        Play.Do("UI_HUDCombat.EnterRoom", "PhotonServer.SetRoomProperty r_peoplecount 1", "PhotonServer.SetRoomProperty r_oncombat true", "frames 2");
         Is("True", "UI_HUDCombat.Playing.gameObject.activeSelf");
         Is("False", "UI_HUDCombat.PlayButton");
+        Play.Do("UI_HUDCombat.Do_PlayDirect", "frames 5");
+        Assert.InRange(Room_Property.Instance.StartLeaveTime + PhotonNetwork.time - Room_Property.Instance.r_initime, 9.8, 10.0);
+    }
+
+    [Fact]
+    public void A_master_in_the_lobby_keeps_a_zombie_room_open()
+    {
+        Start("UI_HUDCombat.Create_HvsZ_Room", "frames 120");
+        Is("True|False", "Room_Property.isMaster", "Room_Property.r_gameend");
     }
 
     [Fact]
