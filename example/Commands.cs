@@ -1,5 +1,5 @@
 // The host's input: one command a line, as a player's clicks and keys, the engine or another client would give them.
-//   Name.Method args    calls a public method of the script on the scene object Name, or a static method of the type Name
+//   Name.Method args    calls a method, public or not, of the script on the scene object Name, or a static method of the type Name
 //   Name.Field = value  sets a field (on a UILabel or UIInput field, its text)
 //   ? Name.Field        prints the value: a label's text, a GameObject's active state, a number
 //   frames N            runs N frames of 0.1 s

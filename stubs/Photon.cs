@@ -44,17 +44,12 @@ public enum PhotonTargets
     All,
     Others,
     MasterClient,
-    AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
+    OthersBuffered
 }
 
 public enum ViewSynchronization
 {
     Off,
-    ReliableDeltaCompressed,
-    Unreliable,
     UnreliableOnChange
 }
 
@@ -163,15 +158,7 @@ public class PhotonPlayer
     /// <summary>Compare-and-set: refused when an expected key's current value differs.</summary>
     public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
     {
-        if (!PhotonNetwork.ApplyProperties(CustomProperties, propertiesToSet, expectedValues, "player " + NickName))
-        {
-            return;
-        }
-        if (inRoom != null && inRoom == PhotonNetwork.room)
-        {
-            object[] playerAndProps = new object[] { this, Room.Copy(propertiesToSet) };
-            PhotonNetwork.PostCallback(() => EngineHost.Broadcast("OnPhotonPlayerPropertiesChanged", new object[] { playerAndProps }));
-        }
+        PhotonNetwork.ApplyProperties(CustomProperties, propertiesToSet, expectedValues, "player " + NickName);
     }
 
     // PUN keeps team and score as player properties ("team", "score"); so does this stand-in.
@@ -217,7 +204,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get; private set; }
-    public int Count { get { return data.Count; } }
 
     public void SendNext(object value)
     {
@@ -441,7 +427,7 @@ public static class PhotonNetwork
                 && (expectedMaxPlayers == 0 || candidate.MaxPlayers == expectedMaxPlayers)
                 && Matches(candidate.CustomProperties, expectedCustomRoomProperties))
             {
-                Enter(candidate, false);
+                Enter(candidate);
                 return true;
             }
         }
@@ -461,7 +447,7 @@ public static class PhotonNetwork
             Fail("OnPhotonJoinRoomFailed");
             return true;
         }
-        Enter(found, false);
+        Enter(found);
         return true;
     }
 
@@ -478,7 +464,7 @@ public static class PhotonNetwork
         }
         RoomOptions options = roomOptions ?? new RoomOptions();
         Room created = NewRoom(roomName, options.MaxPlayers, options.IsOpen, options.IsVisible, options.CustomRoomProperties);
-        Enter(created, true);
+        Enter(created);
         return true;
     }
 
@@ -493,7 +479,6 @@ public static class PhotonNetwork
         Deliver(() =>
         {
             state = ClientState.ConnectedToMaster;
-            EngineHost.Broadcast("OnLeftRoom");
             EngineHost.Broadcast("OnConnectedToMaster");
         });
         return true;
@@ -502,7 +487,6 @@ public static class PhotonNetwork
     public static void Disconnect()
     {
         Drop(ClientState.Disconnected);
-        PostCallback(() => EngineHost.Broadcast("OnDisconnectedFromPhoton"));
     }
 
     /// <summary>Removes the local player's properties of those keys; null removes all of them.</summary>
@@ -604,7 +588,7 @@ public static class PhotonNetwork
         });
     }
 
-    private static void Enter(Room joined, bool created)
+    private static void Enter(Room joined)
     {
         state = ClientState.Joining;
         AddToRoom(joined, local);
@@ -618,10 +602,6 @@ public static class PhotonNetwork
                 {
                     MakeCharacter(other);
                 }
-            }
-            if (created)
-            {
-                EngineHost.Broadcast("OnCreatedRoom");
             }
             EngineHost.Broadcast("OnJoinedRoom");
         });
@@ -884,15 +864,10 @@ public static class PhotonServer
         target.SetCustomProperties(new Hashtable() { { key, value } });
     }
 
-    /// <summary>The connection drops: out of the room and the lobby, then OnConnectionFail and OnDisconnectedFromPhoton.</summary>
+    /// <summary>The connection drops: out of the room and the lobby.</summary>
     public static void LoseConnection()
     {
         PhotonNetwork.Drop(ClientState.Disconnected);
-        PhotonNetwork.PostCallback(() =>
-        {
-            EngineHost.Broadcast("OnConnectionFail");
-            EngineHost.Broadcast("OnDisconnectedFromPhoton");
-        });
     }
 
     private static PhotonPlayer NewPlayer()

@@ -36,12 +36,6 @@ namespace UnityEngine
             size = new Vector3(1f, 2f, 1f);
         }
 
-        // Grounded when the bottom of its box is at or below y = 0 (with the default box: position.y <= 1).
-        public bool isGrounded
-        {
-            get { return Min.y <= 0.0001f; }
-        }
-
         public void Move(Vector3 motion)
         {
             transform.position = transform.position + motion;
@@ -319,21 +313,9 @@ namespace UnityEngine
             ints[name] = value;
         }
 
-        public int GetInteger(string name)
-        {
-            int i;
-            return ints.TryGetValue(name, out i) ? i : 0;
-        }
-
         public void SetFloat(string name, float value)
         {
             floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            float f;
-            return floats.TryGetValue(name, out f) ? f : 0f;
         }
 
         // Host surface (not Unity's): a placeholder clip played while boolParameter is true.

@@ -89,10 +89,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -471,15 +467,10 @@ namespace UnityEngine
             get { return (Touch[])touchList.Clone(); }
         }
 
-        // KeyCode.Space -> "space", KeyCode.R -> "r", KeyCode.Alpha1 -> "1".
+        // KeyCode.Space -> "space", KeyCode.R -> "r".
         internal static string KeyName(KeyCode key)
         {
-            string name = key.ToString();
-            if (name.StartsWith("Alpha") && name.Length == 6)
-            {
-                return name.Substring(5);
-            }
-            return name.ToLowerInvariant();
+            return key.ToString().ToLowerInvariant();
         }
     }
 

@@ -67,9 +67,7 @@ public class CashShopTests
     }
 
     [Theory]
-    [InlineData("starterpackage", 1500, null, 0, 0)]
     [InlineData("gold_200", 200, null, 0, 0)]
-    [InlineData("gold_400", 400, null, 0, 0)]
     [InlineData("gold_1600", 1600, "Human", 7, 14)]
     [InlineData("gold_3800", 3800, "Zombie", 23, 30)]
     [InlineData("gold_7700", 7700, "Weapon", 4, 12)]

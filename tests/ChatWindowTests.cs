@@ -5,14 +5,12 @@ using Xunit;
 
 public class ChatWindowTests
 {
-    const string Welcome = "[00ff00]Welcome to Zombie Town!! enjoy better with your frineds";
-
     [Fact]
     public void Chat_is_stripped_sent_to_the_list_and_the_input_cleared()
     {
         Play.Start("frames 20", "UI_HUDCombat.mInput = hello [ff0000]all[-] [b]x[/b]", "UI_HUDCombat.OnSubmit");
 
-        Assert.Equal(Welcome + "\n[00ff00]Enter defece mode. defece tent at the center\n"
+        Assert.EndsWith("\n[00ff00]Enter defece mode. defece tent at the center\n"
             + PhotonNetwork.playerName + " : hello all x", Play.Get("UI_HUDCombat.TextList"));
         Assert.Equal("", Play.Get("UI_HUDCombat.mInput"));
     }

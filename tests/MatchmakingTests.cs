@@ -10,20 +10,11 @@ public class MatchmakingTests
     static string Hud(string field) { return Play.Get("UI_HUDCombat." + field); }
 
     [Fact]
-    public void Quick_match_rotates_the_mode_past_rooms_it_cannot_take()
+    public void Quick_match_rotates_the_mode_past_rooms_it_cannot_take_and_wraps()
     {
         Play.Start("PhotonServer.AddRoom teambattle 8 8", "frames 20");
         Assert.Contains("CreateRoom_2_defence_1(283)", Play.Get("UI_OutGame.ServerLog"));
         Assert.Equal("Random", ES2.Load<string>("RoomMakingType"));
-
-        Play.Do("UI_HUDCombat.Join_Fast_Room", "frames 20");
-        Assert.Equal("teambattle", Mode());
-    }
-
-    [Fact]
-    public void Rotation_wraps_to_zombieio_and_back()
-    {
-        Play.Start("PhotonServer.AddRoom teambattle 8 8", "frames 20");
         foreach (string mode in new[] { "teambattle", "zombie", "zombieio", "defence", "teambattle" })
         {
             Play.Do("UI_HUDCombat.Join_Fast_Room", "frames 20");
