@@ -125,7 +125,7 @@ public class RoomTests
         Is("True", "UI_HUDCombat.Playing.gameObject.activeSelf");
         Is("False", "UI_HUDCombat.PlayButton");
         Play.Do("UI_HUDCombat.Do_PlayDirect", "frames 5");
-        Assert.InRange(Room_Property.Instance.StartLeaveTime + PhotonNetwork.time - Room_Property.Instance.r_initime, 9.8, 10.0);
+        Assert.InRange(Room_Property.Instance.StartLeaveTime + PhotonNetwork.time - Room_Property.Instance.r_initime, 9.9, 10.1);
     }
 
     [Fact]
