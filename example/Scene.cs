@@ -37,9 +37,11 @@ public static class Scene
 
         Photon_Z photon = Script<Photon_Z>();
         photon.Version = "1.0";
-        Script<UserSingleton>().ChatWindow_On = true;
-        Script<ModuleMaster>();
-        Script<PlayerLevel>().RewardPerLevel = 100;
+        UserSingleton user = Script<UserSingleton>();
+        user.ChatWindow_On = true;
+        ModuleMaster module = Script<ModuleMaster>();
+        PlayerLevel level = Script<PlayerLevel>();
+        level.RewardPerLevel = 100;
         Script<Player_Property>();
         Script<Rewards>();
         Script<ExitGame>();
@@ -73,7 +75,7 @@ public static class Scene
         hud.PopUp_HUD.SetActive(true);
         hud.RoundAim.SetActive(true);
         hud.Point.SetActive(true);
-        FindObject<UserSingleton>().UI_HUDCombat = hud;
+        user.UI_HUDCombat = hud;
 
         Room_Property room = Script<Room_Property>();
         room.gameObject.AddComponent<PhotonView>().synchronization = ViewSynchronization.UnreliableOnChange;
@@ -154,7 +156,6 @@ public static class Scene
         Fill(condition);
         Fill(Script<OtherGame>());
 
-        ModuleMaster module = FindObject<ModuleMaster>();
         module.BackGroundButton = outGame.BackGroundButton_Popup;
         module.Windows = new[] { shop.CashShop_Window, review.Review_Window, review.Reward_Window, condition.PopUpWindow_ConditionEvent[0] };
         outGame.PopUps = new[] { coupon.CouponInput_Pop, coupon.CouponReward_Display };
@@ -162,7 +163,7 @@ public static class Scene
         Fill(photon);
         Fill(room);
         Fill(sound);
-        Fill(FindObject<PlayerLevel>());
+        Fill(level);
         Fill(dayNight);
     }
 
@@ -247,11 +248,6 @@ public static class Scene
     static T Script<T>() where T : Component, new()
     {
         return new GameObject(typeof(T).Name).AddComponent<T>();
-    }
-
-    static T FindObject<T>() where T : Component
-    {
-        return EngineHost.Find(typeof(T).Name).GetComponent<T>();
     }
 
     static GameObject Child(string name, Transform parent, bool active)

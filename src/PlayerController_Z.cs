@@ -415,7 +415,6 @@ public class PlayerController_Z : MonoBehaviour
         if (Room_Property.Instance.r_mode == "zombie")
         {
             Room_Property.Instance.Set_Team_B();
-            PlayerTag = "Team B";
             gameObject.tag = PlayerTag;
             UserSingleton.Instance.PlayerTag = PlayerTag;
 

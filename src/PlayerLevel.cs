@@ -21,9 +21,7 @@ public class PlayerLevel : MonoBehaviour
     int levelup = level - level_before;
     if(levelup > 0)
     {
-      int coin = ES2.Load<int>(ModuleMaster.Instance.Coin);
-      coin += RewardPerLevel * levelup;
-      ES2.Save(coin, ModuleMaster.Instance.Coin);
+      Rewards.Instance.Give_GameCoin(RewardPerLevel * levelup);
     }
 
     ES2.Save(level, "PlayerLevel_Before");

@@ -24,14 +24,7 @@ public class UIAtlas
 
     public UISpriteData GetSprite(string name)
     {
-        foreach (UISpriteData sprite in spriteList)
-        {
-            if (sprite.name == name)
-            {
-                return sprite;
-            }
-        }
-        return null;
+        return spriteList.Find(sprite => sprite.name == name);
     }
 }
 

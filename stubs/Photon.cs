@@ -4,7 +4,6 @@
 // host through PhotonServer. Only what the game's scripts call.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -289,6 +288,7 @@ public class PhotonView : MonoBehaviour
         }
     }
 
+    // Runs the RPC on this object's scripts, as the engine sends a message.
     private void Invoke(string methodName, object[] parameters)
     {
         // A client sends no RPC outside a room.
@@ -297,38 +297,7 @@ public class PhotonView : MonoBehaviour
             Debug.Log("RPC " + methodName + " dropped: not in a room");
             return;
         }
-        bool found = false;
-        foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
-        {
-            MethodInfo method = FindRpc(script.GetType(), methodName);
-            if (method == null)
-            {
-                continue;
-            }
-            found = true;
-            object[] args = method.GetParameters().Length == 0 ? null : parameters;
-            method.Invoke(script, args);
-        }
-        if (!found)
-        {
-            Debug.Log("RPC method " + methodName + " not found on " + gameObject.name);
-        }
-    }
-
-    private static MethodInfo FindRpc(Type type, string name)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-        {
-            foreach (MethodInfo method in t.GetMethods(flags))
-            {
-                if (method.Name == name && method.IsDefined(typeof(PunRPC), false))
-                {
-                    return method;
-                }
-            }
-        }
-        return null;
+        EngineHost.SendMessage(gameObject, methodName, parameters);
     }
 }
 
@@ -505,15 +474,7 @@ public static class PhotonNetwork
 
     public static RoomInfo[] GetRoomList()
     {
-        List<RoomInfo> visible = new List<RoomInfo>();
-        foreach (Room listed in rooms)
-        {
-            if (listed.IsVisible)
-            {
-                visible.Add(listed);
-            }
-        }
-        return visible.ToArray();
+        return rooms.FindAll(listed => listed.IsVisible).ToArray();
     }
 
     /// <summary>Makes the registered prefab; its PhotonView belongs to the local player before Awake.</summary>
@@ -694,10 +655,7 @@ public static class PhotonNetwork
         made.MaxPlayers = maxPlayers;
         made.IsOpen = open;
         made.IsVisible = visible;
-        foreach (KeyValuePair<object, object> pair in Room.Copy(properties))
-        {
-            made.CustomProperties[pair.Key] = pair.Value;
-        }
+        ApplyProperties(made.CustomProperties, properties, null, "room " + made.Name);
         rooms.Add(made);
         RoomsChanged();
         return made;
@@ -723,14 +681,7 @@ public static class PhotonNetwork
 
     internal static Room FindRoom(string roomName)
     {
-        foreach (Room candidate in rooms)
-        {
-            if (candidate.Name == roomName)
-            {
-                return candidate;
-            }
-        }
-        return null;
+        return rooms.Find(candidate => candidate.Name == roomName);
     }
 
     private static bool Matches(Hashtable properties, Hashtable expected)
@@ -751,16 +702,10 @@ public static class PhotonNetwork
 
     internal static bool ApplyProperties(Hashtable target, Hashtable set, Hashtable expected, string what)
     {
-        if (expected != null)
+        if (!Matches(target, expected))
         {
-            foreach (KeyValuePair<object, object> pair in expected)
-            {
-                if (!Equals(target[pair.Key], pair.Value))
-                {
-                    Debug.Log("SetCustomProperties refused (" + what + "): " + pair.Key + " is " + target[pair.Key] + ", expected " + pair.Value);
-                    return false;
-                }
-            }
+            Debug.Log("SetCustomProperties refused (" + what + "): a value is not the expected one");
+            return false;
         }
         if (set != null)
         {
@@ -886,16 +831,6 @@ public static class PhotonServer
     private static PhotonPlayer Find(string nick)
     {
         Room mine = PhotonNetwork.room;
-        if (mine != null)
-        {
-            foreach (PhotonPlayer p in mine.players)
-            {
-                if (p.NickName == nick)
-                {
-                    return p;
-                }
-            }
-        }
-        return null;
+        return mine != null ? mine.players.Find(p => p.NickName == nick) : null;
     }
 }

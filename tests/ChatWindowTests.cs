@@ -19,14 +19,14 @@ public class ChatWindowTests
     public void Windows_open_close_and_toggle()
     {
         Play.Start("frames 20", "UI_HUDCombat.Button_ChatWindow", "UI_HUDCombat.Button_DebugWindow", "UI_HUDCombat.Open_PopUp_Score");
-        Assert.Equal("False False", Play.Get("UI_HUDCombat.ChatWindow") + " " + Play.Get("UserSingleton.ChatWindow_On"));
-        Assert.Equal("True True", Play.Get("UI_HUDCombat.DebugWindow") + " " + Play.Get("UserSingleton.DebugWindowOn"));
-        Assert.Equal("True False", Play.Get("UI_HUDCombat.PopUp_Score") + " " + Play.Get("UI_HUDCombat.PopUp_HUD"));
+        Assert.Equal("False|False", Play.Get("UI_HUDCombat.ChatWindow", "UserSingleton.ChatWindow_On"));
+        Assert.Equal("True|True", Play.Get("UI_HUDCombat.DebugWindow", "UserSingleton.DebugWindowOn"));
+        Assert.Equal("True|False", Play.Get("UI_HUDCombat.PopUp_Score", "UI_HUDCombat.PopUp_HUD"));
 
         Play.Do("UI_HUDCombat.Button_ChatWindow", "UI_HUDCombat.Close_PopUp_Score", "UI_HUDCombat.Open_Confirm_GameEnd",
             "UI_HUDCombat.EnterRoom", "frames 1");
-        Assert.Equal("True True", Play.Get("UI_HUDCombat.ChatWindow") + " " + Play.Get("UserSingleton.ChatWindow_On"));
-        Assert.Equal("False True", Play.Get("UI_HUDCombat.PopUp_Score") + " " + Play.Get("UI_HUDCombat.PopUp_HUD"));
+        Assert.Equal("True|True", Play.Get("UI_HUDCombat.ChatWindow", "UserSingleton.ChatWindow_On"));
+        Assert.Equal("False|True", Play.Get("UI_HUDCombat.PopUp_Score", "UI_HUDCombat.PopUp_HUD"));
         Assert.Equal("True", Play.Get("UI_HUDCombat.Confirm_GameEnd"));
         Assert.Equal("True", Play.Get("UI_HUDCombat.ViewingModeMassage"));
         Play.Do("UI_HUDCombat.Close_ViewingModeMassage");
@@ -63,7 +63,7 @@ public class ChatWindowTests
     public void Quit_in_the_lobby_asks_and_quits_the_app()
     {
         Play.Start("frames 20", "UI_HUDCombat.Button_Quit", "EngineHost.Quit = false");
-        Assert.Equal("True False", Play.Get("UI_HUDCombat.AppQuit") + " " + Play.Get("UI_HUDCombat.GameQuit"));
+        Assert.Equal("True|False", Play.Get("UI_HUDCombat.AppQuit", "UI_HUDCombat.GameQuit"));
         Assert.Contains("Application.Quit", Play.Log("UI_HUDCombat.Button_AppQuit"));
         Assert.True(EngineHost.Quit);
     }
@@ -97,6 +97,6 @@ public class ChatWindowTests
 
         string said = Play.Log("UI_HUDCombat.Do_PlayDirect", "frames 5", "UI_HUDCombat.Button_Quit");
         Assert.Equal(ad, said.Contains("Interstitial ad requested"));
-        Assert.Equal("True False", Play.Get("UI_HUDCombat.GameQuit") + " " + Play.Get("UI_HUDCombat.AppQuit"));
+        Assert.Equal("True|False", Play.Get("UI_HUDCombat.GameQuit", "UI_HUDCombat.AppQuit"));
     }
 }

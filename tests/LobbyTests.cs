@@ -13,7 +13,7 @@ public class LobbyTests
         Assert.Equal(2000, ES2.Load<int>("Gold"));
         Assert.Equal(100, ES2.Load<int>("Cash"));
         Assert.True(ES2.Load<bool>("Human_Own_5"));
-        Assert.Equal("2000 100 ", Play.Get("Coupon.Reward_1_Amount_T") + " " + Play.Get("Coupon.Reward_2_Amount_T") + " " + Play.Get("Coupon.Reward_3_Amount_T"));
+        Assert.Equal("2000|100|", Play.Get("Coupon.Reward_1_Amount_T", "Coupon.Reward_2_Amount_T", "Coupon.Reward_3_Amount_T"));
         Assert.Equal("Character_5", Play.Get("Coupon.Reward_3_Amount_Ob.spriteName"));
         Assert.Equal("True", Play.Get("Coupon.CouponReward_Display"));
         Assert.True(ES2.Load<bool>("CouponCode_SURVIVOR"));
@@ -92,7 +92,7 @@ public class LobbyTests
     public void An_empty_reward_hides_its_slot_and_a_code_works_once()
     {
         Play.Start("frames 2", "Coupon.CouponCodeTextUI = SURVIVOR", "Coupon.Check_Coupon", "Coupon.CouponCodeTextUI = ZOMBIEGOLD", "Coupon.Check_Coupon");
-        Assert.Equal("True False False", Play.Get("Coupon.Reward_1_Amount_Ob") + " " + Play.Get("Coupon.Reward_2_Amount_Ob") + " " + Play.Get("Coupon.Reward_3_Amount_Ob"));
+        Assert.Equal("True|False|False", Play.Get("Coupon.Reward_1_Amount_Ob", "Coupon.Reward_2_Amount_Ob", "Coupon.Reward_3_Amount_Ob"));
         Assert.Equal("", Play.Get("Coupon.Reward_2_Amount_T"));
         Assert.Equal(3000, ES2.Load<int>("Gold"));
 
