@@ -5,6 +5,7 @@
 //   frames N            runs N frames of 0.1 s
 //   key K / up K        presses or releases a key
 //   touch X Y PHASE     one touch at (X, Y) in the phase (Began, Moved, Stationary, Ended); `touch` alone lifts every touch
+//   touch X Y PHASE FINGER ...  several touches, each with its finger's id (one touch without it is finger 0)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,10 +38,11 @@ public static class Commands
                     EngineHost.SetKey(words[1].ToLowerInvariant(), words[0] == "key");
                     return null;
                 case "touch":
-                    if (words.Length < 4)
-                        EngineHost.SetTouches();
-                    else
-                        EngineHost.SetTouches(new Touch { position = new Vector2(Number(words[1]), Number(words[2])), phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), words[3], true) });
+                    List<Touch> touches = new List<Touch>();
+                    for (int i = 1; i + 2 < words.Length; i += 4)
+                        touches.Add(new Touch { position = new Vector2(Number(words[i]), Number(words[i + 1])), phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), words[i + 2], true),
+                            fingerId = i + 3 < words.Length ? int.Parse(words[i + 3]) : 0 });
+                    EngineHost.SetTouches(touches.ToArray());
                     return null;
                 case "?":
                     return Format(Get(line.Substring(1).Trim()));

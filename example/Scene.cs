@@ -150,6 +150,7 @@ public static class Scene
         Review review = Script<Review>();
         review.Rewards = 100;
         review.ReviewURL_Android = "market://details?id=example.review";
+        review.ReviewURL_Steam = "steam://store/example.review";
         Fill(review);
         ConditionPopUp condition = Script<ConditionPopUp>();
         condition.EventName_ConditionEvent = new[] { "LevelUp" };

@@ -86,7 +86,7 @@ public class DayNight : MonoBehaviour
       }
     }
     DefenceMode.Instance.Dayz_T.text = string.Format("{0}", DefenceMode.Instance.dayz);
-    if(DefenceMode.Instance.dayz > 10)
+    if(DefenceMode.Instance.dayz > 10 && Room_Property.Instance.isMaster)
     {
       DefenceMode.Instance.PV.RPC("GameClear", PhotonTargets.All);
     }

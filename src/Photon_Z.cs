@@ -89,7 +89,6 @@ public class Photon_Z : MonoBehaviour {
 		UI_OutGame.Instance.ServerLog.text = UI_OutGame.Instance.ServerLog.text + "\nJoinRandomRoom(112)";
 		ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "r_gameend", false } };
 		PhotonNetwork.JoinRandomRoom(expectedCustomRoomProperties, (byte)Room_Property.Instance.MaxPlayer_TeamBattle);
-		PhotonNetwork.JoinRandomRoom ();
 	}
 
 	void JoinRoom_Z(string value, int maxplayer){
@@ -225,7 +224,7 @@ public class Photon_Z : MonoBehaviour {
 	}
 
 	void CreateCharacter(){
-		int range = Random.RandomRange (-1, 1);
+		int range = Random.RandomRange (-1, 2);
 		PhotonNetwork.Instantiate ("Character", new Vector3(range, 1, range), Quaternion.identity, 0);
 	}
 

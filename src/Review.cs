@@ -50,8 +50,19 @@ public class Review : MonoBehaviour
     //리뷰 창호출해서 리뷰를 하러 가야 함.
     public void Go_Review()
     {
-        // Only the Android URL is ever opened here; the IOS and Steam URLs are never read.
-        Application.OpenURL(ReviewURL_Android);
+        // Each market opens its own review page; a desktop build goes to Steam.
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            Application.OpenURL(ReviewURL_IOS);
+        }
+        else if (Application.platform == RuntimePlatform.Android)
+        {
+            Application.OpenURL(ReviewURL_Android);
+        }
+        else
+        {
+            Application.OpenURL(ReviewURL_Steam);
+        }
         ModuleMaster.Instance.Close_Window();
         Reward_Window.SetActive(true);
     }

@@ -200,7 +200,7 @@ public class Room_Property : MonoBehaviour
 
     public void UserList_ini()
     {
-        if (r_mode == "teambattle" || r_mode == "teambattle" || r_mode == "zombie")
+        if (r_mode == "defence" || r_mode == "teambattle" || r_mode == "zombie")
         {
             PV.RPC("ReNewal_UserList", PhotonTargets.All);
         }
@@ -245,13 +245,13 @@ public class Room_Property : MonoBehaviour
     public void ReNewal_UserList_ZombieIO()
     {
 
-        Dictionary<string, int> dic = new Dictionary<string, int>();
+        List<KeyValuePair<string, int>> dic = new List<KeyValuePair<string, int>>();
 
         PhotonPlayer[] players = PhotonNetwork.playerList;
 
         foreach (var player in players)
         {
-            dic.Add(player.NickName, (int)player.customProperties["p_exp"]);
+            dic.Add(new KeyValuePair<string, int>(player.NickName, (player.customProperties["p_exp"] as int?) ?? 0));
         }
 
 

@@ -750,7 +750,7 @@ public class UI_HUDCombat : MonoBehaviour
                 value2 = 5;
             }
 
-            RunVector = new Vector3(x, 0, y) / MovePad.GetComponent<UIJoystick>().radius * PlayerController_Z.Instance.RunSpeedSetting;
+            RunVector = new Vector3(x, 0, y) / MovePad.GetComponent<UIJoystick>().radius;
         }
         else
         {
@@ -971,21 +971,17 @@ public class UI_HUDCombat : MonoBehaviour
     }
 
     /// <summary>
-    /// Tracks one finger for camera rotation. TouchID holds the 1-based position of that touch in
-    /// Input.touches, and -1 means none. TouchMove_X and TouchMove_Y hold the drag delta for the
-    /// current frame.
+    /// Tracks one finger for camera rotation. TouchID holds that touch's fingerId, and -1 means
+    /// none. TouchMove_X and TouchMove_Y hold the drag delta for the current frame.
     /// </summary>
     void Rotation()
     {
-        int i = 0;
-
         test = 1;
         if (Input.touchCount > 0)
         {
             test = 2;
             foreach (Touch touch in Input.touches)
             {
-                i++;
                 if (touch.phase == TouchPhase.Began)
                 {
                     test = 3;
@@ -994,7 +990,7 @@ public class UI_HUDCombat : MonoBehaviour
                         // TouchID is stored before the raycast, so a touch that begins off the
                         // rotation area still becomes the tracked one even though
                         // RotationButtonDown_First stays true.
-                        TouchID = i;
+                        TouchID = touch.fingerId;
                         Ray ray1 = UICamera.ScreenPointToRay(touch.position);
                         RaycastHit hitInfo;
 
@@ -1026,7 +1022,7 @@ public class UI_HUDCombat : MonoBehaviour
                     // the finger slides off the Rotation area the delta drops to 0 but the
                     // position is not updated, so coming back onto the area produces one larger
                     // delta.
-                    if (TouchID == i)
+                    if (TouchID == touch.fingerId)
                     {
                         Ray ray1 = UICamera.ScreenPointToRay(touch.position);
                         RaycastHit hitInfo;
@@ -1058,7 +1054,7 @@ public class UI_HUDCombat : MonoBehaviour
 
                 }
                 // if a finger is leaving the screen, change the toggle back true.
-                else if (TouchID == i)
+                else if (TouchID == touch.fingerId)
                 {
                     RotationButtonDown_First = true;
                     TouchID = -1;
@@ -1446,6 +1442,7 @@ public class UI_HUDCombat : MonoBehaviour
         PhotonNetwork.RemovePlayerCustomProperties(null);
         Room_Property.Instance.propsToSet.Clear();
         Room_Property.Instance.someCustomPropertiesToSet.Clear();
+        PhotonNetwork.LeaveRoom();
         SceneManager.LoadScene("combat");
     }
 
@@ -1722,11 +1719,11 @@ public class UI_HUDCombat : MonoBehaviour
             do
             {
 
-                // When a toggle flips Zoom_b in the middle of a step, this waits one frame and
-                // then continues stepping.
+                // When a toggle or a weapon change clears Zoom_b in the middle of a step, this
+                // zoom-in stops.
                 if (!Zoom_b)
                 {
-                    yield return null;
+                    yield break;
                 }
 
                 i -= 2;
@@ -1750,7 +1747,7 @@ public class UI_HUDCombat : MonoBehaviour
             {
                 if (Zoom_b)
                 {
-                    yield return null;
+                    yield break;
                 }
                 i += 2;
                 PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = i;

@@ -379,11 +379,6 @@ public static class PhotonNetwork
         return true;
     }
 
-    public static bool JoinRandomRoom()
-    {
-        return JoinRandomRoom(null, 0);
-    }
-
     public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
     {
         if (!Begin("JoinRandomRoom", CanJoin()))

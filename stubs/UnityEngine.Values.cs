@@ -380,6 +380,7 @@ namespace UnityEngine
 
     public struct Touch
     {
+        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -428,6 +429,7 @@ namespace UnityEngine
     {
         OSXPlayer = 1,
         IPhonePlayer = 8,
+        Android = 11,
         LinuxPlayer = 13
     }
 }

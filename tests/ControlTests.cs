@@ -37,6 +37,11 @@ public class ControlTests
         Assert.Equal(4, Number(P + "MainCamera.transform.localEulerAngles.x"));
         Play.Do("touch", "frames 3");
         Assert.Equal("20", Play.Get(P + "transform.eulerAngles.y"));
+
+        // A finger on the stick lifts first: the rotation finger keeps turning.
+        Play.Do("touch 200 500 Began 0", "frames 1", "touch 200 500 Stationary 0 1500 500 Began 1", "frames 1",
+            "touch 200 500 Ended 0 1500 500 Stationary 1", "frames 1", "touch 1600 480 Moved 1", "frames 1");
+        Assert.Equal(40, Number(P + "transform.eulerAngles.y"));
     }
 
     [Fact]
@@ -68,6 +73,13 @@ public class ControlTests
         Play.Do(H + "ZoomInOut", "frames 30");
         Assert.Equal("60", Play.Get(P + "MainCamera.fieldOfView"));
         Assert.Equal("False|True", Play.Get(H + "Scope", H + "RoundAim"));
+
+        // Toggled back, or a weapon changed, while it still steps in: it stays out.
+        foreach (string stop in new[] { H + "ZoomInOut", H + "Equip_1" })
+        {
+            Play.Do(H + "ZoomInOut", "frames 3", stop, "frames 30");
+            Assert.Equal("False|60|False", Play.Get(H + "Zoom_b", P + "MainCamera.fieldOfView", H + "Scope"));
+        }
     }
 
     [Fact]
@@ -101,12 +113,13 @@ public class ControlTests
     [InlineData("key w", "9", "(0.0, 0.0, 9.0)")]
     [InlineData("key a|key s", "9", "(-9.0, 0.0, 0.0)")]
     [InlineData("key s", "6", "(0.0, 0.0, -6.0)")]
-    [InlineData("30,40,0", "9", "(5.4, 0.0, 7.2)")]
-    [InlineData("40,30,0", "7.5", "(6.0, 0.0, 4.5)")]
-    [InlineData("30,-40,0", "4.5", "(2.7, 0.0, -3.6)")]
+    [InlineData("stick 30,40,0", "9", "(5.4, 0.0, 7.2)")]
+    [InlineData("stick 40,30,0", "7.5", "(6.0, 0.0, 4.5)")]
+    [InlineData("stick 30,-40,0", "4.5", "(2.7, 0.0, -3.6)")]
+    [InlineData("stick 0,50,0|" + P + "RunSpeedSetting = 2", "9", "(0.0, 0.0, 18.0)")]
     public void Speed_codes(string input, string speed, string run)
     {
-        Combat(input.StartsWith("key") ? input.Split('|') : new[] { H + "Stick.localPosition = " + input, H + "Press_Move" });
+        Combat(input.Replace("stick ", H + "Press_Move|" + H + "Stick.localPosition = ").Split('|'));
         Play.Do("frames 1");
         Assert.Equal(speed + "|" + run, Play.Get(P + "Speed_Int", P + "RunVector"));
     }

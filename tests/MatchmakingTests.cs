@@ -12,7 +12,8 @@ public class MatchmakingTests
     [Fact]
     public void Quick_match_rotates_the_mode_past_rooms_it_cannot_take_and_wraps()
     {
-        Play.Start("PhotonServer.AddRoom teambattle 8 8", "frames 20");
+        Play.Start();
+        Assert.DoesNotContain("refused: JoinRandomRoom", Play.Log("PhotonServer.AddRoom teambattle 8 8", "frames 20"));
         Assert.Contains("CreateRoom_2_defence_1(283)", Play.Get("UI_OutGame.ServerLog"));
         Assert.Equal("Random", ES2.Load<string>("RoomMakingType"));
         foreach (string mode in new[] { "teambattle", "zombie", "zombieio", "defence", "teambattle" })
@@ -49,6 +50,10 @@ public class MatchmakingTests
         Play.Do(Browser, "frames 5", "UI_HUDCombat.Join_Defence_Room", "frames 20");
         Assert.Contains("OnPhotonRandomJoinFailed", Play.Get("UI_OutGame.ServerLog"));
         Assert.Equal("defence", Mode());
+
+        // From inside a room, too.
+        Play.Do("UI_HUDCombat.Join_ZvsZ_Room", "frames 20");
+        Assert.Equal("zombieio", Mode());
     }
 
     [Fact]

@@ -78,6 +78,10 @@ public class RoomTests
         Assert.Equal("Player_1\n" + Play.Get("PlayerController_Z.PlayerName_S"), Play.Get("UI_HUDCombat.UserList_T"));
         Start(ZvsZ, "PhotonServer.AddPlayer Bob", "PhotonServer.SetPlayerProperty Bob p_exp 5", "frames 12");
         Assert.Equal("#1. Bob (5)\n[7AFF7B]#2. " + Play.Get("PlayerController_Z.PlayerName_S") + " (1)", Play.Get("UI_HUDCombat.UserList_Sort_T"));
+
+        // Two players named alike are both ranked.
+        Play.Do("PhotonServer.AddPlayer Bob", "frames 12");
+        Assert.StartsWith("#1. Bob (5)\n[7AFF7B]#2. " + Play.Get("PlayerController_Z.PlayerName_S") + " (1)\n#3. Bob (1)", Play.Get("UI_HUDCombat.UserList_Sort_T"));
     }
 
     [Fact]
