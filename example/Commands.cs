@@ -40,7 +40,7 @@ public static class Commands
                 case "touch":
                     List<Touch> touches = new List<Touch>();
                     for (int i = 1; i + 2 < words.Length; i += 4)
-                        touches.Add(new Touch { position = new Vector2(Number(words[i]), Number(words[i + 1])), phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), words[i + 2], true),
+                        touches.Add(new Touch { position = new Vector2(Number(words[i]), Number(words[i + 1])), phase = (TouchPhase)Parse(words[i + 2], typeof(TouchPhase)),
                             fingerId = i + 3 < words.Length ? int.Parse(words[i + 3]) : 0 });
                     EngineHost.SetTouches(touches.ToArray());
                     return null;

@@ -510,8 +510,7 @@ public class PlayerController_Z : MonoBehaviour
 
     int Kill_Value(PhotonPlayer player)
     {
-        object kill = player.CustomProperties["p_kill"];
-        return kill == null ? 0 : (int)kill;
+        return (player.CustomProperties["p_kill"] as int?) ?? 0;
     }
 
     // ================================================= Chat
