@@ -148,8 +148,8 @@ public class Photon_Z : MonoBehaviour {
 	void CreateRoom(string value){
 		UI_OutGame.Instance.ServerLog.text = UI_OutGame.Instance.ServerLog.text + "\nCreateRoom_1_" + ES2.Load<string> ("GameMode") + "_" + ES2.Load<int> ("RoomTypeOrder") + value + "(208)";
 
-		RoomOptions roomOverV = new RoomOptions ();
-		roomOverV.CustomRoomPropertiesForLobby = new string[] { "r_mode", "r_gameend" };
+		RoomOptions roomOptions = new RoomOptions ();
+		roomOptions.CustomRoomPropertiesForLobby = new string[] { "r_mode", "r_gameend" };
 		
 		if (ES2.Load<string> ("GameMode") == string.Empty) {
 			if (PhotonNetwork.countOfRooms > 0) {//이미 방이 개설되어 있다면
@@ -181,30 +181,30 @@ public class Photon_Z : MonoBehaviour {
 		}
 
 		if (ES2.Load<string> ("GameMode") == "defence") {
-			roomOverV.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Defence;
-			ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "defence" }, { "r_gameend", false } };
-			roomOverV.CustomRoomProperties = expectedCustomRoomProperties;
+			roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Defence;
+			ExitGames.Client.Photon.Hashtable roomProps = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "defence" }, { "r_gameend", false } };
+			roomOptions.CustomRoomProperties = roomProps;
 		} else if (ES2.Load<string> ("GameMode") == "teambattle") {
-			roomOverV.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_TeamBattle;
-			ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "teambattle" }, { "r_gameend", false } };
-			roomOverV.CustomRoomProperties = expectedCustomRoomProperties;
+			roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_TeamBattle;
+			ExitGames.Client.Photon.Hashtable roomProps = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "teambattle" }, { "r_gameend", false } };
+			roomOptions.CustomRoomProperties = roomProps;
 		} else if (ES2.Load<string> ("GameMode") == "zombie") {
-			roomOverV.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Zombie;
-			ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "zombie" }, { "r_gameend", false } };
-			roomOverV.CustomRoomProperties = expectedCustomRoomProperties;
+			roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Zombie;
+			ExitGames.Client.Photon.Hashtable roomProps = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "zombie" }, { "r_gameend", false } };
+			roomOptions.CustomRoomProperties = roomProps;
 		} else if (ES2.Load<string> ("GameMode") == "zombieio") {
-			roomOverV.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_ZombieIO;
-			ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "zombieio" }, { "r_gameend", false } };
-			roomOverV.CustomRoomProperties = expectedCustomRoomProperties;
+			roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_ZombieIO;
+			ExitGames.Client.Photon.Hashtable roomProps = new ExitGames.Client.Photon.Hashtable() { { "r_mode", "zombieio" }, { "r_gameend", false } };
+			roomOptions.CustomRoomProperties = roomProps;
 		}
 
 
 		if (ES2.Load<bool > ("SecretRoom_B")) {
-			roomOverV.IsVisible = false;
+			roomOptions.IsVisible = false;
 		}
 
 		UI_OutGame.Instance.ServerLog.text = UI_OutGame.Instance.ServerLog.text + "\nCreateRoom_2_" + ES2.Load<string> ("GameMode") + "_" + ES2.Load<int> ("RoomTypeOrder") + value + "(283)";
-		PhotonNetwork.CreateRoom (value, roomOverV, TypedLobby.Default);
+		PhotonNetwork.CreateRoom (value, roomOptions, TypedLobby.Default);
 	}
 
 	void OnJoinedRoom() {
@@ -254,9 +254,7 @@ public class Photon_Z : MonoBehaviour {
 	}
 
 	public IEnumerator Check_Network(){
-		bool infinity = false;
-
-		while (!infinity) {
+		while (true) {
 			if (!PhotonNetwork.connected) {
 				UI_OutGame.Instance.Intro_Ob.SetActive (false);
 				DisConnect_Ob.SetActive (true);
