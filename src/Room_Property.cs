@@ -215,21 +215,21 @@ public class Room_Property : MonoBehaviour
     {
         PhotonPlayer[] players = PhotonNetwork.playerList;
 
-        string MyValue_ezs = "aa";
+        string userList = "aa";
         int count = 0;
         foreach (var player in players)
         {
             if (count == 0)
             {
-                MyValue_ezs = player.NickName;
+                userList = player.NickName;
             }
             else
             {
-                MyValue_ezs = MyValue_ezs + "\n" + player.NickName;
+                userList = userList + "\n" + player.NickName;
             }
             count += 1;
         }
-        UserSingleton.Instance.UI_HUDCombat.UserList_T.text = MyValue_ezs;
+        UserSingleton.Instance.UI_HUDCombat.UserList_T.text = userList;
     }
 
     private IEnumerator Start_ReNewal_UserList_ZombieIO()
@@ -245,51 +245,51 @@ public class Room_Property : MonoBehaviour
     public void ReNewal_UserList_ZombieIO()
     {
 
-        List<KeyValuePair<string, int>> dic = new List<KeyValuePair<string, int>>();
+        List<KeyValuePair<string, int>> userPoints = new List<KeyValuePair<string, int>>();
 
         PhotonPlayer[] players = PhotonNetwork.playerList;
 
         foreach (var player in players)
         {
-            dic.Add(new KeyValuePair<string, int>(player.NickName, (player.customProperties["p_exp"] as int?) ?? 0));
+            userPoints.Add(new KeyValuePair<string, int>(player.NickName, (player.customProperties["p_exp"] as int?) ?? 0));
         }
 
 
-        var sortedUserList = from name in dic
-                             orderby name.Value descending
-                             select new { Id = name.Key, Point = name.Value };
+        var sortedUserList = from entry in userPoints
+                             orderby entry.Value descending
+                             select new { Id = entry.Key, Point = entry.Value };
 
 
-        string MyValue_ezs = "aa";
-        string MyValue_ezs_me = "bb";
+        string userList = "aa";
+        string userLine = "bb";
         int count = 1;
-        foreach (var i in sortedUserList)
+        foreach (var user in sortedUserList)
         {
             if (count == 1)
             {
-                if (i.Id == PlayerController_Z.Instance.PlayerName_S)
+                if (user.Id == PlayerController_Z.Instance.PlayerName_S)
                 {
-                    MyValue_ezs = "[7AFF7B]" + "#" + string.Format("{0}", count) + ". " + i.Id + " ("+ i.Point +")";
+                    userList = "[7AFF7B]" + "#" + string.Format("{0}", count) + ". " + user.Id + " ("+ user.Point +")";
                     
                 }
                 else
                 {
-                    MyValue_ezs = "#" + string.Format("{0}", count) + ". " + i.Id + " (" + i.Point + ")";
+                    userList = "#" + string.Format("{0}", count) + ". " + user.Id + " (" + user.Point + ")";
                 }
 
                 
             }
             else
             {
-                if (i.Id == PlayerController_Z.Instance.PlayerName_S)
+                if (user.Id == PlayerController_Z.Instance.PlayerName_S)
                 {
-                    MyValue_ezs_me = "[7AFF7B]" + "#" + string.Format("{0}", count) + ". " + i.Id + " (" + i.Point + ")";
-                    MyValue_ezs = MyValue_ezs + "\n" + MyValue_ezs_me;
+                    userLine = "[7AFF7B]" + "#" + string.Format("{0}", count) + ". " + user.Id + " (" + user.Point + ")";
+                    userList = userList + "\n" + userLine;
                 }
                 else
                 {
-                    MyValue_ezs_me = "#" + string.Format("{0}", count) + ". " + i.Id + " (" + i.Point + ")";
-                    MyValue_ezs = MyValue_ezs + "\n" + MyValue_ezs_me;
+                    userLine = "#" + string.Format("{0}", count) + ". " + user.Id + " (" + user.Point + ")";
+                    userList = userList + "\n" + userLine;
                 }
 
                
@@ -297,7 +297,7 @@ public class Room_Property : MonoBehaviour
             count += 1;
         }
 
-        UI_HUDCombat.Instance.UserList_Sort_T.text = MyValue_ezs;
+        UI_HUDCombat.Instance.UserList_Sort_T.text = userList;
 
     }
 
@@ -795,8 +795,6 @@ public class Room_Property : MonoBehaviour
         }
         else
         {
-            bool OldValue = (bool)PhotonNetwork.player.CustomProperties[Name];
-
             Set_PlayerValue_Bool(Name, value);
         }
     }
@@ -1018,7 +1016,6 @@ public class Room_Property : MonoBehaviour
                     else
                     {
                         UI_HUDCombat.Instance.RedText.text = "DEFEAT";
-                        UI_HUDCombat.Instance.Reward_GameOver_T.text = "Reward Coin : " + string.Format("{0}", GamebalanceManager.Instance.Reward_Teambattle_Lost);
                         UI_HUDCombat.Instance.Reward_GameOver_T.text = "Reward Coin : " + string.Format("{0}", GamebalanceManager.Instance.Reward_Teambattle_Lost);
                         Rewards.Instance.Give_GameCoin(GamebalanceManager.Instance.Reward_Teambattle_Lost);
                     }
