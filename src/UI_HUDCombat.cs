@@ -623,20 +623,20 @@ public class UI_HUDCombat : MonoBehaviour
     /// </summary>
     public void Ini_Weapon_Image()
     {
-        int I1 = WeaponSlot_Image[0].GetComponent<UISprite>().atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_1"))).height;
-        WeaponSlot_Image[0].height = I1 / 2;
+        int Height_1 = WeaponSlot_Image[0].atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_1"))).height;
+        WeaponSlot_Image[0].height = Height_1 / 2;
         WeaponSlot_Image[0].spriteName = "Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_1"));
 
-        int I2 = WeaponSlot_Image[1].GetComponent<UISprite>().atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_2"))).height;
-        WeaponSlot_Image[1].height = I2 / 2;
+        int Height_2 = WeaponSlot_Image[1].atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_2"))).height;
+        WeaponSlot_Image[1].height = Height_2 / 2;
         WeaponSlot_Image[1].spriteName = "Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_2"));
 
-        int I3 = WeaponSlot_Image[2].GetComponent<UISprite>().atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_3"))).height;
-        WeaponSlot_Image[2].height = I3 / 2;
+        int Height_3 = WeaponSlot_Image[2].atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_3"))).height;
+        WeaponSlot_Image[2].height = Height_3 / 2;
         WeaponSlot_Image[2].spriteName = "Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_3"));
 
-        int I4 = WeaponSlot_Image[3].GetComponent<UISprite>().atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_4"))).height;
-        WeaponSlot_Image[3].height = I4 / 2;
+        int Height_4 = WeaponSlot_Image[3].atlas.GetSprite("Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_4"))).height;
+        WeaponSlot_Image[3].height = Height_4 / 2;
         WeaponSlot_Image[3].spriteName = "Weapon_" + string.Format("{0}", ES2.Load<int>("Equip_4"));
     }
 
@@ -710,23 +710,21 @@ public class UI_HUDCombat : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds the move vector from the on-screen stick or the keyboard. value1 becomes Speed_Int
-    /// and value2 scales the final RunVector. Both are 0 when there is no input, which stops the
+    /// Builds the move vector from the on-screen stick or the keyboard. speedCode becomes Speed_Int
+    /// and runSpeed scales the final RunVector. Both are 0 when there is no input, which stops the
     /// player.
     /// </summary>
     public void Move()
     {
         RunVector = Vector3.zero;
-        int value1 = 0;
-        int value2 = 0;
+        int speedCode = 0;
+        int runSpeed = 0;
 
 
         if (MoveButtonDown)
         {
             float x = Stick.localPosition.x;
             float y = Stick.localPosition.y;
-
-            float deg = Mathf.Atan2(x, y) * Mathf.Rad2Deg;
 
             // The stick offset is divided by the joystick radius, so a full push gives length 1.
             // For example, stick (30,40) with radius 50 gives (0.6, 0, 0.8).
@@ -736,55 +734,53 @@ public class UI_HUDCombat : MonoBehaviour
             // right, and 5 when right is greater or equal.
             if (y < 0)
             {
-                value1 = 3;
-                value2 = 3;
+                speedCode = 3;
+                runSpeed = 3;
             }
             else if (y > x)
             {
-                value1 = 6;
-                value2 = 6;
+                speedCode = 6;
+                runSpeed = 6;
             }
             else
             {
-                value1 = 5;
-                value2 = 5;
+                speedCode = 5;
+                runSpeed = 5;
             }
-
-            RunVector = new Vector3(x, 0, y) / MovePad.GetComponent<UIJoystick>().radius;
         }
         else
         {
-            value1 = 0;
+            speedCode = 0;
             // Only one key counts, in the order W, A, S, D. Backward uses 4 while the other
             // directions use 6.
             if (Input.GetKey("w"))
             {
                 RunVector += transform.forward;
-                value2 = 6;
-                value1 = 6;
+                runSpeed = 6;
+                speedCode = 6;
             }
             else if (Input.GetKey("a"))
             {
                 RunVector -= transform.right;
-                value2 = 6;
-                value1 = 6;
+                runSpeed = 6;
+                speedCode = 6;
             }
             else if (Input.GetKey("s"))
             {
                 RunVector -= transform.forward;
-                value2 = 4;
-                value1 = 4;
+                runSpeed = 4;
+                speedCode = 4;
             }
             else if (Input.GetKey("d"))
             {
                 RunVector += transform.right;
-                value2 = 6;
-                value1 = 6;
+                runSpeed = 6;
+                speedCode = 6;
             }
             else
             {
-                value2 = 0;
-                value1 = 0;
+                runSpeed = 0;
+                speedCode = 0;
             }
         }
 
@@ -796,33 +792,33 @@ public class UI_HUDCombat : MonoBehaviour
             if (Input.GetKey("f"))
             {
                 RunVector += transform.up;
-                value2 = 2;
-                value1 = 3;
+                runSpeed = 2;
+                speedCode = 3;
             }
             else if (Input.GetKey("v"))
             {
                 RunVector -= transform.up;
-                value2 = 2;
-                value1 = 3;
+                runSpeed = 2;
+                speedCode = 3;
             }
 
             if (UpButtonDown)
             {
                 RunVector += transform.up;
-                value2 = 2;
-                value1 = 3;
+                runSpeed = 2;
+                speedCode = 3;
             }
             if (DownButtonDown)
             {
                 RunVector -= transform.up;
-                value2 = 2;
-                value1 = 3;
+                runSpeed = 2;
+                speedCode = 3;
             }
         }
         
-        // Speed_Int is value1 times MoveSpeed. For example, 6 with MoveSpeed 1.5 gives 9.
-        PlayerController_Z.Instance.Speed_Int = value1 * PlayerController_Z.Instance.MoveSpeed;
-        PlayerController_Z.Instance.RunVector = RunVector * PlayerController_Z.Instance.RunSpeedSetting * PlayerController_Z.Instance.MoveSpeed * value2;
+        // Speed_Int is speedCode times MoveSpeed. For example, 6 with MoveSpeed 1.5 gives 9.
+        PlayerController_Z.Instance.Speed_Int = speedCode * PlayerController_Z.Instance.MoveSpeed;
+        PlayerController_Z.Instance.RunVector = RunVector * PlayerController_Z.Instance.RunSpeedSetting * PlayerController_Z.Instance.MoveSpeed * runSpeed;
 
     }
 
@@ -991,10 +987,10 @@ public class UI_HUDCombat : MonoBehaviour
                         // rotation area still becomes the tracked one even though
                         // RotationButtonDown_First stays true.
                         TouchID = touch.fingerId;
-                        Ray ray1 = UICamera.ScreenPointToRay(touch.position);
+                        Ray ray = UICamera.ScreenPointToRay(touch.position);
                         RaycastHit hitInfo;
 
-                        if (Physics.Raycast(ray1, out hitInfo, Mathf.Infinity))
+                        if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity))
                         {
                             // Only a touch that begins on a collider tagged Rotation starts a
                             // drag. Its start position is recorded and the delta zeroed, so the
@@ -1024,10 +1020,10 @@ public class UI_HUDCombat : MonoBehaviour
                     // delta.
                     if (TouchID == touch.fingerId)
                     {
-                        Ray ray1 = UICamera.ScreenPointToRay(touch.position);
+                        Ray ray = UICamera.ScreenPointToRay(touch.position);
                         RaycastHit hitInfo;
 
-                        if (Physics.Raycast(ray1, out hitInfo, Mathf.Infinity))
+                        if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity))
                         {
                             if (hitInfo.collider.CompareTag("Rotation"))
                             {
@@ -1201,10 +1197,9 @@ public class UI_HUDCombat : MonoBehaviour
     {
         if (TextList != null)
         {
-            string text = value;
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(value))
             {
-                TextList.Add(text);
+                TextList.Add(value);
             }
         }
     }
@@ -1214,10 +1209,9 @@ public class UI_HUDCombat : MonoBehaviour
 
         if (TextList != null)
         {
-            string text = value;
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(value))
             {
-                TextList.Add(text);
+                TextList.Add(value);
             }
         }
 
@@ -1567,8 +1561,7 @@ public class UI_HUDCombat : MonoBehaviour
     public void Confirm_CreateManualRoom()
     {
         ES2.Save("ManualCreate", "RoomMakingType");
-        string KeyValue = ManualRoomID.text;
-        ES2.Save(KeyValue, "ManualRoomID");
+        ES2.Save(ManualRoomID.text, "ManualRoomID");
         SceneManager.LoadScene("combat");
     }
 
@@ -1619,8 +1612,7 @@ public class UI_HUDCombat : MonoBehaviour
     public void Confirm_JoinManualRoom()
     {
         ES2.Save("ManualJoin", "RoomMakingType");
-        string KeyValue = ManualRoomID_Join.text;
-        ES2.Save(KeyValue, "ManualRoomID");
+        ES2.Save(ManualRoomID_Join.text, "ManualRoomID");
         SceneManager.LoadScene("combat");
     }
 
@@ -1646,11 +1638,11 @@ public class UI_HUDCombat : MonoBehaviour
         Centermassage_Up_Small.gameObject.transform.localPosition = new Vector3(0, 0, 0);
     }
 
-    public void Do_CenterMassage_Normal(string massage, float Time, Color color)
+    public void Do_CenterMassage_Normal(string massage, float time, Color color)
     {
         CenterMassage_Normal.text = massage;
         CenterMassage_Normal.color = color;
-        CenterMassageTime_Normal_Set = Time;
+        CenterMassageTime_Normal_Set = time;
         CenterMassageTime_Normal = CenterMassageTime_Normal_Set;
     }
 
@@ -1715,7 +1707,7 @@ public class UI_HUDCombat : MonoBehaviour
         if (!Zoom_b)
         {
             Zoom_b = true;
-            float i = PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView;
+            float fieldOfView = PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView;
             do
             {
 
@@ -1726,11 +1718,11 @@ public class UI_HUDCombat : MonoBehaviour
                     yield break;
                 }
 
-                i -= 2;
-                PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = i;
+                fieldOfView -= 2;
+                PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = fieldOfView;
                 yield return new WaitForSeconds(Time.deltaTime / 2);
             }
-            while (i > 10);
+            while (fieldOfView > 10);
 
             PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = 10;
             Scope.SetActive(true);
@@ -1742,18 +1734,18 @@ public class UI_HUDCombat : MonoBehaviour
         {
             Zoom_b = false;
             Scope.SetActive(false);
-            float i = PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView;
+            float fieldOfView = PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView;
             do
             {
                 if (Zoom_b)
                 {
                     yield break;
                 }
-                i += 2;
-                PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = i;
+                fieldOfView += 2;
+                PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = fieldOfView;
                 yield return new WaitForSeconds(Time.deltaTime / 2);
             }
-            while (i < 60);
+            while (fieldOfView < 60);
             PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = 60;
             RoundAim.SetActive(true);
             Point.SetActive(true);
