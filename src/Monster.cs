@@ -21,7 +21,7 @@ public class Monster : MonoBehaviour {
 	public GameObject RecommandCollider;
 
 	//MonsterStatus//
-		public Monster.MonsterState monsterstate;
+		public MonsterState monsterstate;
 		public enum MonsterState { idle, trace, attack,  attack_des, dead};
 		public int CurHP;
 		public int MaxHP;
@@ -144,14 +144,13 @@ public class Monster : MonoBehaviour {
 			monsterstate = MonsterState.idle;
 		}
 
-		float dist_d = Vector3.Distance (DefenceMode.Instance.Destination.position, transform.position);
 		dist_des_show = Vector3.Distance (DefenceMode.Instance.Destination.position, transform.position);
-		if (dist_d <= DefenceMode.Instance.dist_des) {
+		if (dist_des_show <= DefenceMode.Instance.dist_des) {
 			monsterstate = MonsterState.attack_des;
 		}
 
 		if (monsterstate != MonsterState.dead && CurHP <= 0) {
-			monsterstate = Monster.MonsterState.dead;
+			monsterstate = MonsterState.dead;
 		}
 	}
 
@@ -164,7 +163,7 @@ public class Monster : MonoBehaviour {
 		}
 
 		switch (monsterstate) {
-		case Monster.MonsterState.attack:
+		case MonsterState.attack:
 			if (Player_Ob != null) {
 				if (!Animator.GetBool ("Shoot_b")) {
 					Animator.SetBool ("Shoot_b", true);
@@ -174,7 +173,7 @@ public class Monster : MonoBehaviour {
 				monsterstate = MonsterState.idle;
 			}
 			break;
-		case Monster.MonsterState.attack_des:
+		case MonsterState.attack_des:
 			if (!Animator.GetBool ("Shoot_b")) {
 				Animator.SetBool ("Shoot_b", true);
 				DefenceMode.Instance.Damaged_fromMonster (DamagetoTower);
@@ -182,7 +181,7 @@ public class Monster : MonoBehaviour {
 			}
 			break;
 
-		case Monster.MonsterState.trace:
+		case MonsterState.trace:
 			Animator.SetBool ("Shoot_b", false);
 
 			if (Master) {
@@ -205,7 +204,7 @@ public class Monster : MonoBehaviour {
 			}
 			break;
 
-		case Monster.MonsterState.dead:
+		case MonsterState.dead:
 			Alive = false;
 			break;
 		}
