@@ -12,8 +12,6 @@ public class CharacterInven_Icon : MonoBehaviour
 
   public void Select_Human()
   {
-    string RewardIndexKey = "Human_Own_" + string.Format("{0}", CharacterIndex);
-
     if (UI_OutGame.Instance.Human_b == "Human")
     {
       ES2.Save(CharacterIndex, "SelectHuman");
